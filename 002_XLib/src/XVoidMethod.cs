@@ -1,0 +1,7 @@
+namespace XLib
+{
+    /// <summary>
+    /// Callback that takes no arguments and returns nothing.
+    /// </summary>
+    public delegate void XVoidMethod();
+}
