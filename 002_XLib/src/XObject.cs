@@ -370,7 +370,7 @@ namespace XLib
                     types += "DateTime" + PropertyNameSeparator;
                     // Stored as text with milliseconds and a UTC zone so FromIsoDateTime can read
                     // it back.
-                    state.SetString(objectPath + propertyName, XUtils.ToIsoDateTime((DateTime)value, includeMilliseconds: true, includeUTCTimeZone: true));
+                    state.SetString(objectPath + propertyName, XUtils.ToIsoDateTime((DateTime)value, includeTime: true, includeMillis: true));
                 }
                 else if (value is System.Drawing.Color)
                 {

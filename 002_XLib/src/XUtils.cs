@@ -288,34 +288,61 @@ namespace XLib
             return d1 + diff;
         }
 
+        #region Rectangle Methods
+
+        public static void EnsureNonNegativeSize (this ref System.Drawing.Rectangle rect)
+        {
+            if (rect.Width < 0)
+                rect.Width = 0;
+            if (rect.Height < 0)
+                rect.Height = 0;
+        }
+
+        public static bool HasUnconstrainedWidth (this System.Drawing.Rectangle rect)
+        {
+            return XObject.IsUnconstrained (rect.Width);
+        }
+
+        public static bool HasUnconstrainedHeight (this System.Drawing.Rectangle rect)
+        {
+            return XObject.IsUnconstrained (rect.Height);
+        }
+
+        public static bool IsPortrait (this System.Drawing.Rectangle rect)
+        {
+            return rect.Height > rect.Width;
+        }
+
+        #endregion
+
         #region XContentAlignment Methods
 
-        public static bool IsTop (XContentAlignment align)
+        public static bool IsTop (this XContentAlignment align)
         {
             return align == XContentAlignment.TopLeft || align == XContentAlignment.TopCenter || align == XContentAlignment.TopRight;
         }
 
-        public static bool IsVerticalMiddle (XContentAlignment align)
+        public static bool IsVerticalMiddle (this XContentAlignment align)
         {
             return align == XContentAlignment.MiddleLeft || align == XContentAlignment.MiddleCenter || align == XContentAlignment.MiddleRight;
         }
 
-        public static bool IsBottom (XContentAlignment align)
+        public static bool IsBottom (this XContentAlignment align)
         {
             return align == XContentAlignment.BottomLeft || align == XContentAlignment.BottomCenter || align == XContentAlignment.BottomRight;
         }
 
-        public static bool IsLeft (XContentAlignment align)
+        public static bool IsLeft (this XContentAlignment align)
         {
             return align == XContentAlignment.TopLeft || align == XContentAlignment.MiddleLeft || align == XContentAlignment.BottomLeft;
         }
 
-        public static bool IsHorizontalMiddle (XContentAlignment align)
+        public static bool IsHorizontalMiddle (this XContentAlignment align)
         {
             return align == XContentAlignment.TopCenter || align == XContentAlignment.MiddleCenter || align == XContentAlignment.BottomCenter;
         }
 
-        public static bool IsRight (XContentAlignment align)
+        public static bool IsRight (this XContentAlignment align)
         {
             return align == XContentAlignment.TopRight || align == XContentAlignment.MiddleRight || align == XContentAlignment.BottomRight;
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using XLib.Native;
 
 namespace XLib.Drawing
@@ -115,7 +116,7 @@ namespace XLib.Drawing
 				// for speed, we ask for the size of big rectangle
 				// we subtract the space for ascent and descent from the height
 				// of the rendered text to approximate how it will look with desired text alignment
-				Size s = XPlatform.MeasureText(font, text, maxWidth: int.MaxValue / 4 * 3, wordWrap: false);
+				Size s = XPlatform.MeasureText(font, text, availableWidth: int.MaxValue / 4 * 3, wordWrap: false);
 				if (omitAscenderSpace || omitDescenderSpace)
 				{
 					fontMetrics = XPlatform.GetFontMetrics(font);

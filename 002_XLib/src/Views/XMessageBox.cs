@@ -1,6 +1,5 @@
 using System;
 using XLib;
-using XLib.Collections;
 using XLib.Native.Views;
 
 namespace XLib.Views

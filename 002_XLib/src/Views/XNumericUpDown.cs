@@ -547,8 +547,8 @@ namespace XLib.Views
 
 				bool isRequireLayout = false;
 
-				int minMinContentWidth = XPlatform.MeasureText(Font, minValueString + marginText, XOrientation.Horizontal, false).Width;
-				int maxMinContentWidth = XPlatform.MeasureText(Font, maxValueString + marginText, XOrientation.Horizontal, false).Width;
+				int minMinContentWidth = XPlatform.MeasureText(Font, minValueString + marginText, wordWrap: false).Width;
+				int maxMinContentWidth = XPlatform.MeasureText(Font, maxValueString + marginText, wordWrap: false).Width;
 				int minimumContentWidth = Math.Max(minMinContentWidth, maxMinContentWidth);
 				if (_txtValue.MinimumContentWidth != minimumContentWidth)
 				{

@@ -1,0 +1,6 @@
+namespace XLib.Native.Views
+{
+    public interface INativeCheckboxView : INativeView
+    {
+    }
+}

@@ -1,0 +1,59 @@
+using System.Xml;
+using System.Xml.Schema;
+using System.Xml.Serialization;
+
+namespace XLib
+{
+    /// <summary>
+    /// XML form: one &lt;item&gt; per entry holding a &lt;key&gt; and a &lt;value&gt;.
+    /// </summary>
+    public partial class XSerializableDictionary<TKey, TValue>
+    {
+        public XmlSchema GetSchema ()
+        {
+            return null;
+        }
+
+        public void ReadXml (XmlReader reader)
+        {
+            var keySerializer = new XmlSerializer (typeof (TKey));
+            var valueSerializer = new XmlSerializer (typeof (TValue));
+
+            bool wasEmpty = reader.IsEmptyElement;
+            reader.Read ();
+            if (wasEmpty)
+                return;
+
+            while (reader.NodeType != XmlNodeType.EndElement) {
+                reader.ReadStartElement ("item");
+                reader.ReadStartElement ("key");
+                var key = (TKey)keySerializer.Deserialize (reader);
+                reader.ReadEndElement ();
+                reader.ReadStartElement ("value");
+                var value = (TValue)valueSerializer.Deserialize (reader);
+                reader.ReadEndElement ();
+                this[key] = value;
+                reader.ReadEndElement ();
+                reader.MoveToContent ();
+            }
+            reader.ReadEndElement ();
+        }
+
+        public void WriteXml (XmlWriter writer)
+        {
+            var keySerializer = new XmlSerializer (typeof (TKey));
+            var valueSerializer = new XmlSerializer (typeof (TValue));
+
+            foreach (var pair in this) {
+                writer.WriteStartElement ("item");
+                writer.WriteStartElement ("key");
+                keySerializer.Serialize (writer, pair.Key);
+                writer.WriteEndElement ();
+                writer.WriteStartElement ("value");
+                valueSerializer.Serialize (writer, pair.Value);
+                writer.WriteEndElement ();
+                writer.WriteEndElement ();
+            }
+        }
+    }
+}
