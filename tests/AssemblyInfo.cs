@@ -1,0 +1,4 @@
+using Xunit;
+
+// XPlatform is process-wide, so tests that set it up must not run side by side.
+[assembly: CollectionBehavior (DisableTestParallelization = true)]
