@@ -19,6 +19,11 @@ namespace XLib.Extras.Ads
 		/// </summary>
 		public static CreateAdsViewMethod CreateAdsViewMethod;
 
+		/// <summary>
+		/// The address asked by the EEA lookup.
+		/// </summary>
+		public static string IsInEEAConfigUrl = "https://adservice.google.com/getconfig/pubvendors";
+
 		public string AdUnitId = "";                 // you must set this
 		public bool AdsTargetMaleOnly = false;
 		public bool AdsTargetFemaleOnly = false;
@@ -159,7 +164,7 @@ namespace XLib.Extras.Ads
 				using (HttpClient httpClient = new HttpClient())
 				{
 					httpClient.Timeout = TimeSpan.FromSeconds(30);
-					Task<string> getXml = httpClient.GetStringAsync("https://adservice.google.com/getconfig/pubvendors");
+					Task<string> getXml = httpClient.GetStringAsync(IsInEEAConfigUrl);
 					// This wait blocks, which is why the method re-posts itself to a background
 					// thread when called on the UI thread.
 					getXml.Wait();

@@ -20,6 +20,10 @@ namespace XLib.Extras.InAppBilling
             {
                 return _nativeInAppBilling;
             }
+            set
+            {
+                _nativeInAppBilling = value;
+            }
         }
 
         public static List<XInAppBillingItem> PurchasedItems = new List<XInAppBillingItem>();
@@ -80,6 +84,14 @@ namespace XLib.Extras.InAppBilling
         public static event EventHandler<XInAppBillingEventArgs> BillingEvent;
 
         /// <summary>
+        /// Called by the native billing when a refresh or a purchase has finished.
+        /// </summary>
+        public static void RaiseBillingEvent(XInAppBillingEventArgs e)
+        {
+            BillingEvent?.Invoke(null, e);
+        }
+
+        /// <summary>
         /// Silently does nothing when no native billing is attached. Results come back
         /// asynchronously.
         /// </summary>
@@ -128,6 +140,11 @@ namespace XLib.Extras.InAppBilling
     public class XInAppBillingEventArgs : EventArgs
     {
         private string errorMessage = null;
+
+        public XInAppBillingEventArgs(string errorMessage = null)
+        {
+            this.errorMessage = errorMessage;
+        }
 
         public string ErrorMessage
         {
