@@ -21,8 +21,13 @@ namespace XLib
         public int RowCount => _values.GetLength (0);
         public int ColumnCount => _values.GetLength (1);
 
+        /// <summary>
+        /// A cell outside the grid reads as the default value.
+        /// </summary>
         public T Get (int row, int col)
         {
+            if (row < 0 || col < 0 || row >= RowCount || col >= ColumnCount)
+                return _defaultValue;
             return _values[row, col];
         }
 

@@ -409,7 +409,7 @@ namespace XLibAndroid.Native.Views
 						break;
 
 					case MotionEventActions.Cancel:
-						args = new XViewUIEventArgs (_xView, XViewUIEventType.MouseCancel);
+						args = new XViewUIEventArgs (_xView, XViewUIEventType.Cancel);
 						break;
 				}
 

@@ -158,11 +158,11 @@ namespace XLibAndroid.Native.Views
 			// -1 means the slot is not used; the checks below only add buttons whose id is set.
 			int positiveButton = -1, negativeButton = -1;
 
-			if (_xMessageBox.Buttons == XMessageBoxButtons.OK)
+			if (_xMessageBox.Buttons == XMessageBoxButtons.Ok)
 			{
 				positiveButton = Android.Resource.String.Ok;
 			} 
-			else if (_xMessageBox.Buttons == XMessageBoxButtons.OKCancel)
+			else if (_xMessageBox.Buttons == XMessageBoxButtons.OkCancel)
 			{
 				positiveButton = Android.Resource.String.Ok;
 				negativeButton = Android.Resource.String.Cancel;
@@ -300,7 +300,7 @@ namespace XLibAndroid.Native.Views
 
 			var buttons = new System.Collections.Generic.List<string> ();
 			// Spacer
-			if (_xMessageBox.Buttons == XMessageBoxButtons.CustomOnly)
+			if (_xMessageBox.Buttons == XMessageBoxButtons.None)
 			{
 				// With CustomOnly, a leading spacer pushes the custom buttons to the right, and
 				// every custom index shifts up by one.
@@ -318,12 +318,12 @@ namespace XLibAndroid.Native.Views
 				// message box's accept and cancel indices.
 				var builtInButtonIndex = buttons.Count;
 
-				if (_xMessageBox.Buttons == XMessageBoxButtons.OK)
+				if (_xMessageBox.Buttons == XMessageBoxButtons.Ok)
 				{
 					buttons.Add ("OK");
 					_xMessageBox.CustomAcceptButtonIndex = builtInButtonIndex;
 				} 
-				else if (_xMessageBox.Buttons == XMessageBoxButtons.OKCancel)
+				else if (_xMessageBox.Buttons == XMessageBoxButtons.OkCancel)
 				{
 					buttons.Add ("Cancel");
 					_xMessageBox.CustomCancelButtonIndex = builtInButtonIndex++;
@@ -396,8 +396,8 @@ namespace XLibAndroid.Native.Views
 			mainContentView.SetCellView (1, 0, buttonBar);
 			mainContentView.SetRowHeight (0, -2f);
 			mainContentView.SetRowHeight (1, -1f);
-			mainContentView.SetCellAlignment (0, 0, XTableCellAlignment.Fill);
-			mainContentView.SetCellAlignment (1, 0, XTableCellAlignment.Stretch);
+			mainContentView.SetCellAlignment (0, 0, XTableCellAlignment.FillCell);
+			mainContentView.SetCellAlignment (1, 0, XTableCellAlignment.FillCell);
 
 			XViewHostControl dialogViewControl = new XViewHostControl (_context);
 			dialogViewControl.XView = mainContentView;
@@ -424,7 +424,7 @@ namespace XLibAndroid.Native.Views
 					{
 						// An OK-only box treats dismissal as accept. Otherwise dismissal uses the
 						// cancel index if there is one, and falls back to OnCancelClicked.
-						if (_xMessageBox.Buttons == XMessageBoxButtons.OK && _xMessageBox.CustomAcceptButtonIndex != -1)
+						if (_xMessageBox.Buttons == XMessageBoxButtons.Ok && _xMessageBox.CustomAcceptButtonIndex != -1)
 						{
 							_raisedButtonClickedEvent = true;
 							_xMessageBox.OnCustomButtonClicked (_xMessageBox.CustomAcceptButtonIndex);
@@ -474,12 +474,12 @@ namespace XLibAndroid.Native.Views
 
 			builder.SetView (viewHost);
 
-			if (_xMessageBox.Buttons == XMessageBoxButtons.OK)
+			if (_xMessageBox.Buttons == XMessageBoxButtons.Ok)
 			{
 				builder.SetPositiveButton (Android.Resource.String.Ok, (s, e) =>
 					{ OnPositiveButtonClicked (); });
 			} 
-			else if (_xMessageBox.Buttons == XMessageBoxButtons.OKCancel)
+			else if (_xMessageBox.Buttons == XMessageBoxButtons.OkCancel)
 			{
 				builder.SetPositiveButton (Android.Resource.String.Ok, (s, e) =>
 					{ OnPositiveButtonClicked (); });
@@ -511,7 +511,7 @@ namespace XLibAndroid.Native.Views
 						_raisedButtonClickedEvent = true;
 						// Dismissing an OK-only box reports OK; all other button sets report
 						// Cancel.
-						if (_xMessageBox.Buttons == XMessageBoxButtons.OK)
+						if (_xMessageBox.Buttons == XMessageBoxButtons.Ok)
 						{
 							_xMessageBox.OnOkClicked ();
 						} 

@@ -351,8 +351,8 @@ namespace XLibAndroid.Native.Views
 
 		void _editText_SelectionChanged(object sender, EventArgs e)
 		{
-			_xTextEditView.CaretPosition = _editText.SelectionStart;
-			_xTextEditView.SelectionLength = _editText.SelectionEnd - _editText.SelectionStart;
+			int selEnd = _editText.SelectionEnd; _xTextEditView.CaretPosition = _editText.SelectionStart;
+			_xTextEditView.SelectionLength = selEnd - _editText.SelectionStart;
 		}
 
 		void _editText_TextChanged(object sender, Android.Text.TextChangedEventArgs e)
@@ -371,7 +371,7 @@ namespace XLibAndroid.Native.Views
 			if (_editText == null)
 				return;		// Avoiding crash when the native control is still being constructed.
 
-			if (_xTextEditView.InputType == XTextEditInputType.Numeric)
+			if (_xTextEditView.InputType == XTextEditInputType.Number)
 			{
 				_editText.InputType = Android.Text.InputTypes.ClassNumber;
 				_editText.SetSingleLine(true);
@@ -379,7 +379,7 @@ namespace XLibAndroid.Native.Views
 				_editText.SetHorizontallyScrolling(true);
 				_editText.ImeOptions = Android.Views.InputMethods.ImeAction.Done;
 			}
-			else if (_xTextEditView.InputType == XTextEditInputType.Decimal)
+			else if (_xTextEditView.InputType == XTextEditInputType.TextUri)
 			{
 				_editText.InputType = Android.Text.InputTypes.TextVariationUri;
 				_editText.SetSingleLine(true);

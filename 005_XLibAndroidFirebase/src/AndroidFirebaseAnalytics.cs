@@ -4,6 +4,8 @@ using System.Diagnostics;
 using Android.OS;
 using Firebase.Analytics;
 using Android.Runtime;
+// On .NET, System.Diagnostics also has an Activity; this file means Android's.
+using Activity = Android.App.Activity;
 
 namespace XLibAndroidFirebase
 {

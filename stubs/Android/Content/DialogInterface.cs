@@ -1,0 +1,41 @@
+// Stand-in for the Android platform (Xamarin.Android API): the dialog interfaces and click arguments.
+using System;
+
+namespace Android.Content
+{
+	public interface IDialogInterface
+	{
+		void Cancel ();
+		void Dismiss ();
+	}
+
+	public interface IDialogInterfaceOnDismissListener
+	{
+		void OnDismiss (IDialogInterface dialog);
+	}
+
+	public interface IDialogInterfaceOnCancelListener
+	{
+		void OnCancel (IDialogInterface dialog);
+	}
+
+	public interface IDialogInterfaceOnClickListener
+	{
+		void OnClick (IDialogInterface dialog, int which);
+	}
+
+	public enum DialogButtonType
+	{
+		Positive = -1, Negative = -2, Neutral = -3
+	}
+
+	public class DialogClickEventArgs : EventArgs
+	{
+		public DialogClickEventArgs (int which)
+		{
+			Which = which;
+		}
+
+		public int Which { get; private set; }
+	}
+}
