@@ -351,8 +351,10 @@ namespace XLibAndroid.Native.Views
 
 		void _editText_SelectionChanged(object sender, EventArgs e)
 		{
-			int selEnd = _editText.SelectionEnd; _xTextEditView.CaretPosition = _editText.SelectionStart;
-			_xTextEditView.SelectionLength = selEnd - _editText.SelectionStart;
+			// Read before CaretPosition is set, since that pushes the old length back to the control.
+			int selectionEnd = _editText.SelectionEnd;
+			_xTextEditView.CaretPosition = _editText.SelectionStart;
+			_xTextEditView.SelectionLength = selectionEnd - _editText.SelectionStart;
 		}
 
 		void _editText_TextChanged(object sender, Android.Text.TextChangedEventArgs e)

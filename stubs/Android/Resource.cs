@@ -13,7 +13,6 @@ namespace Android
 
 		public static class Id
 		{
-			public const int Content = 16908290;
 			public const int Button1 = 16908313;
 			public const int Button2 = 16908314;
 			public const int Button3 = 16908315;

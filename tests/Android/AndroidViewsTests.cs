@@ -49,7 +49,7 @@ namespace AndroidBackendTests
 				Assert.Contains ("Hello\u200B", app.DrawnTexts ());
 			}
 		}
-			// 2. Linear layouts, table layout, button bar
+		// 2. Linear layouts, table layout, button bar
 		[Fact]
 		public void LayoutsPlaceTheirChildren ()
 		{

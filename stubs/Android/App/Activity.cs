@@ -19,36 +19,13 @@ namespace Android.App
 		}
 
 		public Window Window { get { return _window; } }
-		public IWindowManager WindowManager { get { return Android.Host.HostState.WindowManager; } }
-		public Intent Intent { get; set; }
 		public bool IsFinishing { get; private set; }
 		public bool IsDestroyed { get; internal set; }
 		public View CurrentFocus { get { return _window.CurrentFocus; } }
-		public string Title { get; set; }
 
 		public virtual void SetContentView (View view)
 		{
 			_window.SetContentView (view);
-		}
-
-		public View FindViewById (int id)
-		{
-			return _window.FindViewById (id);
-		}
-
-		public T FindViewById<T> (int id) where T : View
-		{
-			return _window.FindViewById (id) as T;
-		}
-
-		/// <summary>As on Android: runs at once on the main thread, else is posted to it.</summary>
-		public void RunOnUiThread (Action action)
-		{
-			var looper = Looper.MainLooper;
-			if (looper == null || looper.IsCurrentThread)
-				action ();
-			else
-				new Handler (looper).Post (action);
 		}
 
 		public void Finish ()
@@ -58,22 +35,18 @@ namespace Android.App
 
 		protected virtual void OnCreate (Bundle savedInstanceState) { }
 		protected virtual void OnStart () { }
-		protected virtual void OnRestart () { }
 		protected virtual void OnResume () { }
 		protected virtual void OnPause () { }
 		protected virtual void OnStop () { }
 		protected virtual void OnDestroy () { }
-		protected virtual void OnSaveInstanceState (Bundle outState) { }
 		public virtual void OnConfigurationChanged (Configuration newConfig) { }
 
 		internal void PerformCreate (Bundle savedInstanceState) { OnCreate (savedInstanceState); }
 		internal void PerformStart () { OnStart (); }
-		internal void PerformRestart () { OnRestart (); }
 		internal void PerformResume () { OnResume (); }
 		internal void PerformPause () { OnPause (); }
 		internal void PerformStop () { OnStop (); }
 		internal void PerformDestroy () { OnDestroy (); }
-		internal void PerformSaveInstanceState (Bundle outState) { OnSaveInstanceState (outState); }
 
 		public virtual void OnBackPressed ()
 		{

@@ -21,7 +21,6 @@ namespace Android.App
 		bool _cancelable = true;
 		bool _canceledOnTouchOutside = true;
 		IDialogInterfaceOnDismissListener _dismissListener;
-		IDialogInterfaceOnCancelListener _cancelListener;
 		internal TextView TitleView;
 		internal string TitleText;
 
@@ -38,7 +37,6 @@ namespace Android.App
 
 		public Context Context { get { return _context; } }
 		public Window Window { get { return _window; } }
-		public bool IsShowing { get { return _showing; } }
 
 		public event EventHandler DismissEvent;
 		public event EventHandler CancelEvent;
@@ -51,26 +49,11 @@ namespace Android.App
 				TitleView.Text = title ?? "";
 		}
 
-		public void SetTitle (int titleId) { SetTitle (_context.Resources.GetString (titleId)); }
-		public void SetTitle (Java.Lang.ICharSequence title) { SetTitle (title != null ? title.ToString () : null); }
-
 		internal View ContentView;
-
-		public void SetContentView (View view)
-		{
-			ContentView = view;
-			if (_created)
-				InstallContent ();
-		}
 
 		public bool RequestWindowFeature (int featureId)
 		{
 			return _window.RequestFeature ((WindowFeatures)featureId);
-		}
-
-		public bool RequestWindowFeature (WindowFeatures featureId)
-		{
-			return _window.RequestFeature (featureId);
 		}
 
 		public void SetCancelable (bool flag) { _cancelable = flag; }
@@ -83,7 +66,6 @@ namespace Android.App
 		}
 
 		public void SetOnDismissListener (IDialogInterfaceOnDismissListener listener) { _dismissListener = listener; }
-		public void SetOnCancelListener (IDialogInterfaceOnCancelListener listener) { _cancelListener = listener; }
 
 		protected virtual void OnCreate (Bundle savedInstanceState)
 		{
@@ -175,14 +157,7 @@ namespace Android.App
 			var handler = CancelEvent;
 			if (handler != null)
 				handler (this, EventArgs.Empty);
-			if (_cancelListener != null)
-				_cancelListener.OnCancel (this);
 			Dismiss ();
-		}
-
-		public void Hide ()
-		{
-			_window.Decor.Visibility = ViewStates.Gone;
 		}
 
 		public virtual void OnBackPressed ()
@@ -246,8 +221,6 @@ namespace Android.App
 			if (MessageView != null)
 				MessageView.Text = message ?? "";
 		}
-
-		public void SetMessage (Java.Lang.ICharSequence message) { SetMessage (message != null ? message.ToString () : null); }
 
 		public void SetView (View view)
 		{
@@ -323,8 +296,6 @@ namespace Android.App
 			string _message;
 			View _view;
 			bool _cancelable = true;
-			IDialogInterfaceOnDismissListener _dismissListener;
-			IDialogInterfaceOnCancelListener _cancelListener;
 			readonly List<KeyValuePair<int, KeyValuePair<string, EventHandler<DialogClickEventArgs>>>> _buttons =
 				new List<KeyValuePair<int, KeyValuePair<string, EventHandler<DialogClickEventArgs>>>> ();
 
@@ -333,18 +304,9 @@ namespace Android.App
 				_context = context;
 			}
 
-			public Context Context { get { return _context; } }
-
 			public Builder SetTitle (string title) { _title = title; return this; }
-			public Builder SetTitle (int titleId) { return SetTitle (_context.Resources.GetString (titleId)); }
-			public Builder SetTitle (Java.Lang.ICharSequence title) { return SetTitle (title != null ? title.ToString () : null); }
 			public Builder SetMessage (string message) { _message = message; return this; }
-			public Builder SetMessage (int messageId) { return SetMessage (_context.Resources.GetString (messageId)); }
-			public Builder SetMessage (Java.Lang.ICharSequence message) { return SetMessage (message != null ? message.ToString () : null); }
 			public Builder SetView (View view) { _view = view; return this; }
-			public Builder SetCancelable (bool cancelable) { _cancelable = cancelable; return this; }
-			public Builder SetOnDismissListener (IDialogInterfaceOnDismissListener listener) { _dismissListener = listener; return this; }
-			public Builder SetOnCancelListener (IDialogInterfaceOnCancelListener listener) { _cancelListener = listener; return this; }
 
 			Builder Button (DialogButtonType which, string text, EventHandler<DialogClickEventArgs> handler)
 			{
@@ -359,7 +321,6 @@ namespace Android.App
 			public Builder SetNegativeButton (string text, EventHandler<DialogClickEventArgs> handler) { return Button (DialogButtonType.Negative, text, handler); }
 			public Builder SetNegativeButton (int textId, EventHandler<DialogClickEventArgs> handler) { return SetNegativeButton (_context.Resources.GetString (textId), handler); }
 			public Builder SetNeutralButton (string text, EventHandler<DialogClickEventArgs> handler) { return Button (DialogButtonType.Neutral, text, handler); }
-			public Builder SetNeutralButton (int textId, EventHandler<DialogClickEventArgs> handler) { return SetNeutralButton (_context.Resources.GetString (textId), handler); }
 
 			public AlertDialog Create ()
 			{
@@ -369,17 +330,8 @@ namespace Android.App
 				dialog.SetView (_view);
 				dialog.SetCancelable (_cancelable);
 				dialog.SetCanceledOnTouchOutside (_cancelable);
-				dialog.SetOnDismissListener (_dismissListener);
-				dialog.SetOnCancelListener (_cancelListener);
 				foreach (var b in _buttons)
 					dialog.SetButton (b.Key, b.Value.Key, b.Value.Value);
-				return dialog;
-			}
-
-			public AlertDialog Show ()
-			{
-				var dialog = Create ();
-				dialog.Show ();
 				return dialog;
 			}
 		}

@@ -12,7 +12,7 @@ namespace Android.Content
 {
 	public enum FileCreationMode
 	{
-		Private = 0, WorldReadable = 1, WorldWriteable = 2, MultiProcess = 4, Append = 32768
+		Private = 0
 	}
 
 	public abstract class Context : Java.Lang.Object
@@ -20,15 +20,11 @@ namespace Android.Content
 		public const string InputMethodService = "input_method";
 		public const string ConnectivityService = "connectivity";
 		public const string WindowService = "window";
-		public const string VibratorService = "vibrator";
-		public const string AudioService = "audio";
 
 		public virtual Resources Resources { get { return HostState.Resources; } }
 		public virtual string PackageName { get { return HostState.PackageName; } }
-		public virtual Context ApplicationContext { get { return this; } }
 		public virtual ContentResolver ContentResolver { get { return HostState.ContentResolver; } }
 		public virtual PackageManager PackageManager { get { return HostState.PackageManager; } }
-		public virtual Looper MainLooper { get { return Looper.MainLooper; } }
 
 		public virtual Java.Lang.Object GetSystemService (string name)
 		{
@@ -52,7 +48,6 @@ namespace Android.Content
 		}
 
 		public virtual Java.IO.File FilesDir { get { return Folder (Path.Combine (HostState.DataRoot, "files")); } }
-		public virtual Java.IO.File CacheDir { get { return Folder (Path.Combine (HostState.DataRoot, "cache")); } }
 
 		public virtual Java.IO.File GetExternalFilesDir (string type)
 		{
@@ -66,11 +61,6 @@ namespace Android.Content
 			if (intent.Component == null && intent.ResolveActivity (PackageManager) == null)
 				throw new ActivityNotFoundException ("No Activity found to handle " + intent);
 			HostState.StartedIntents.Add (intent);
-		}
-
-		public string GetString (int resId)
-		{
-			return Resources.GetString (resId);
 		}
 	}
 
@@ -116,13 +106,13 @@ namespace Android.Content.Res
 {
 	public enum Orientation
 	{
-		Undefined = 0, Portrait = 1, Landscape = 2
+		Portrait = 1, Landscape = 2
 	}
 
 	[Flags]
 	public enum ScreenLayout
 	{
-		SizeUndefined = 0, SizeSmall = 1, SizeNormal = 2, SizeLarge = 3, SizeXlarge = 4, SizeMask = 15
+		SizeSmall = 1, SizeNormal = 2, SizeLarge = 3, SizeXlarge = 4, SizeMask = 15
 	}
 
 	public class Configuration : Java.Lang.Object
@@ -148,7 +138,6 @@ namespace Android.Content.Res
 		}
 
 		public DisplayMetrics DisplayMetrics { get { return _metrics; } }
-		public Configuration Configuration { get { return _configuration; } }
 
 		/// <summary>The framework strings of the ids the backend uses, as in Android's English strings.</summary>
 		public string GetString (int id)
@@ -162,8 +151,6 @@ namespace Android.Content.Res
 			default: throw new NotFoundException ("String resource ID #0x" + id.ToString ("x"));
 			}
 		}
-
-		public string GetText (int id) { return GetString (id); }
 
 		public class NotFoundException : Java.Lang.RuntimeException
 		{

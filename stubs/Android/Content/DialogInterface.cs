@@ -5,23 +5,11 @@ namespace Android.Content
 {
 	public interface IDialogInterface
 	{
-		void Cancel ();
-		void Dismiss ();
 	}
 
 	public interface IDialogInterfaceOnDismissListener
 	{
 		void OnDismiss (IDialogInterface dialog);
-	}
-
-	public interface IDialogInterfaceOnCancelListener
-	{
-		void OnCancel (IDialogInterface dialog);
-	}
-
-	public interface IDialogInterfaceOnClickListener
-	{
-		void OnClick (IDialogInterface dialog, int which);
 	}
 
 	public enum DialogButtonType

@@ -6,7 +6,6 @@ namespace Android.Content
 {
 	public interface ISharedPreferences
 	{
-		IDictionary<string, object> All { get; }
 		bool Contains (string key);
 		ISharedPreferencesEditor Edit ();
 		bool GetBoolean (string key, bool defValue);
@@ -19,23 +18,16 @@ namespace Android.Content
 	public interface ISharedPreferencesEditor
 	{
 		void Apply ();
-		ISharedPreferencesEditor Clear ();
-		bool Commit ();
 		ISharedPreferencesEditor PutBoolean (string key, bool value);
 		ISharedPreferencesEditor PutFloat (string key, float value);
 		ISharedPreferencesEditor PutInt (string key, int value);
 		ISharedPreferencesEditor PutLong (string key, long value);
 		ISharedPreferencesEditor PutString (string key, string value);
-		ISharedPreferencesEditor Remove (string key);
 	}
 
 	internal sealed class SharedPreferences : Java.Lang.Object, ISharedPreferences
 	{
 		readonly Dictionary<string, object> _values = new Dictionary<string, object> ();
-
-		public IDictionary<string, object> All {
-			get { lock (_values) return new Dictionary<string, object> (_values); }
-		}
 
 		public bool Contains (string key)
 		{
@@ -88,13 +80,6 @@ namespace Android.Content
 			public ISharedPreferencesEditor PutInt (string key, int value) { return Put (key, value); }
 			public ISharedPreferencesEditor PutLong (string key, long value) { return Put (key, value); }
 			public ISharedPreferencesEditor PutString (string key, string value) { return Put (key, value); }
-			public ISharedPreferencesEditor Remove (string key) { return Put (key, _remove); }
-
-			public ISharedPreferencesEditor Clear ()
-			{
-				lock (_changes) _clear = true;
-				return this;
-			}
 
 			public bool Commit ()
 			{

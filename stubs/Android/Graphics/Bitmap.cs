@@ -11,9 +11,6 @@ namespace Android.Graphics
 	{
 		public sealed class Config : Java.Lang.Object
 		{
-			public static readonly Config Alpha8 = new Config ("ALPHA_8");
-			public static readonly Config Rgb565 = new Config ("RGB_565");
-			public static readonly Config Argb4444 = new Config ("ARGB_4444");
 			public static readonly Config Argb8888 = new Config ("ARGB_8888");
 			readonly string _name;
 			Config (string name) { _name = name; }
@@ -41,40 +38,8 @@ namespace Android.Graphics
 			return new Bitmap (width, height, config);
 		}
 
-		public static Bitmap CreateBitmap (Bitmap src)
-		{
-			return CreateBitmap (src, 0, 0, src.Width, src.Height);
-		}
-
-		public static Bitmap CreateBitmap (Bitmap src, int x, int y, int width, int height)
-		{
-			if (x < 0 || y < 0 || x + width > src.Width || y + height > src.Height)
-				throw new Java.Lang.IllegalArgumentException ("x + width must be <= bitmap.width()");
-			var bitmap = new Bitmap (width, height, src._config);
-			for (int row = 0; row < height; row++)
-				Array.Copy (src._pixels, (y + row) * src._width + x, bitmap._pixels, row * width, width);
-			return bitmap;
-		}
-
-		public static Bitmap CreateScaledBitmap (Bitmap src, int dstWidth, int dstHeight, bool filter)
-		{
-			var bitmap = new Bitmap (dstWidth, dstHeight, src._config);
-			for (int y = 0; y < dstHeight; y++)
-				for (int x = 0; x < dstWidth; x++)
-					bitmap._pixels [y * dstWidth + x] = src._pixels [(y * src._height / dstHeight) * src._width + x * src._width / dstWidth];
-			return bitmap;
-		}
-
 		public int Width { get { CheckRecycled (); return _width; } }
 		public int Height { get { CheckRecycled (); return _height; } }
-		public int ByteCount { get { return _width * _height * 4; } }
-		public bool HasAlpha { get { return _config != Config.Rgb565; } }
-		public bool IsRecycled { get { return _pixels == null; } }
-
-		/// <summary>Stand-in record of what canvases drew on this bitmap.</summary>
-		public IList<CanvasOperation> DrawnOperations { get { return Operations; } }
-
-		public Config GetConfig () { return _config; }
 
 		public void Recycle ()
 		{
@@ -93,29 +58,11 @@ namespace Android.Graphics
 			Fill (0, 0, _width, _height, color);
 		}
 
-		public void EraseColor (Color color) { EraseColor (color.ToArgb ()); }
-
 		internal void Fill (int left, int top, int right, int bottom, int color)
 		{
 			for (int y = Math.Max (0, top); y < Math.Min (_height, bottom); y++)
 				for (int x = Math.Max (0, left); x < Math.Min (_width, right); x++)
 					_pixels [y * _width + x] = color;
-		}
-
-		public int GetPixel (int x, int y)
-		{
-			CheckRecycled ();
-			if (x < 0 || y < 0 || x >= _width || y >= _height)
-				throw new Java.Lang.IllegalArgumentException ("x must be < bitmap.width()");
-			return _pixels [y * _width + x];
-		}
-
-		public void SetPixel (int x, int y, int color)
-		{
-			CheckRecycled ();
-			if (x < 0 || y < 0 || x >= _width || y >= _height)
-				throw new Java.Lang.IllegalArgumentException ("x must be < bitmap.width()");
-			_pixels [y * _width + x] = color;
 		}
 	}
 
@@ -144,19 +91,6 @@ namespace Android.Graphics
 			stream.CopyTo (memory);
 			var data = memory.ToArray ();
 			return DecodeByteArray (data, 0, data.Length, opts);
-		}
-
-		public static Bitmap DecodeFile (string pathName)
-		{
-			if (!File.Exists (pathName))
-				return null;
-			var data = File.ReadAllBytes (pathName);
-			return DecodeByteArray (data, 0, data.Length, null);
-		}
-
-		public static Bitmap DecodeByteArray (byte [] data, int offset, int length)
-		{
-			return DecodeByteArray (data, offset, length, null);
 		}
 
 		/// <summary>Reads the image size; null (as on Android) when the data is no image it knows.</summary>

@@ -7,7 +7,7 @@ namespace Android.Graphics
 {
 	public enum CanvasOperationKind
 	{
-		Color, Line, Rect, RoundRect, Oval, Circle, Arc, Path, Text, Bitmap
+		Line, Rect, RoundRect, Oval, Circle, Arc, Path, Text, Bitmap
 	}
 
 	/// <summary>Stand-in record of one drawing call. Coordinates are as passed; Absolute* are mapped through the transform.</summary>
@@ -27,7 +27,6 @@ namespace Android.Graphics
 		public Path Path { get; internal set; }
 		public Bitmap Bitmap { get; internal set; }
 		public Rect BitmapSource { get; internal set; }
-		public Color Color { get; internal set; }
 		public float TranslateX { get; internal set; }
 		public float TranslateY { get; internal set; }
 		public float ScaleX { get; internal set; }
@@ -74,23 +73,8 @@ namespace Android.Graphics
 			_state = new State { Sx = 1, Sy = 1, Clip = new RectF (0, 0, width, height) };
 		}
 
-		public void SetBitmap (Bitmap bitmap)
-		{
-			_bitmap = bitmap;
-			_width = bitmap != null ? bitmap.Width : 0;
-			_height = bitmap != null ? bitmap.Height : 0;
-			_operations = bitmap != null ? bitmap.Operations : new List<CanvasOperation> ();
-			_saved.Clear ();
-			_state = new State { Sx = 1, Sy = 1, Clip = new RectF (0, 0, _width, _height) };
-		}
-
-		public int Width { get { return _width; } }
-		public int Height { get { return _height; } }
-
 		/// <summary>Stand-in record of everything drawn, in order.</summary>
 		public IList<CanvasOperation> Operations { get { return _operations; } }
-
-		public int SaveCount { get { return _saved.Count + 1; } }
 
 		public int Save ()
 		{
@@ -117,12 +101,6 @@ namespace Android.Graphics
 			_state.Ty += dy * _state.Sy;
 		}
 
-		public void Scale (float sx, float sy)
-		{
-			_state.Sx *= sx;
-			_state.Sy *= sy;
-		}
-
 		RectF Map (float left, float top, float right, float bottom)
 		{
 			return new RectF (_state.Tx + left * _state.Sx, _state.Ty + top * _state.Sy,
@@ -142,8 +120,6 @@ namespace Android.Graphics
 		}
 
 		public bool ClipRect (int left, int top, int right, int bottom) { return ClipRect ((float)left, top, right, bottom); }
-		public bool ClipRect (Rect rect) { return ClipRect (rect.Left, rect.Top, rect.Right, rect.Bottom); }
-		public bool ClipRect (RectF rect) { return ClipRect (rect.Left, rect.Top, rect.Right, rect.Bottom); }
 
 		/// <summary>The clip in the current (transformed) coordinates, rounded outwards.</summary>
 		public Rect ClipBounds {
@@ -153,13 +129,6 @@ namespace Android.Graphics
 				float r = (c.Right - _state.Tx) / _state.Sx, b = (c.Bottom - _state.Ty) / _state.Sy;
 				return new Rect ((int)Math.Floor (l), (int)Math.Floor (t), (int)Math.Ceiling (r), (int)Math.Ceiling (b));
 			}
-		}
-
-		public bool GetClipBounds (Rect bounds)
-		{
-			var c = ClipBounds;
-			bounds.Set (c);
-			return !c.IsEmpty;
 		}
 
 		CanvasOperation Record (CanvasOperationKind kind, Paint paint, float l, float t, float r, float b)
@@ -177,15 +146,6 @@ namespace Android.Graphics
 			};
 			_operations.Add (op);
 			return op;
-		}
-
-		public void DrawColor (Color color)
-		{
-			Record (CanvasOperationKind.Color, null, 0, 0, _width, _height).Color = color;
-			if (_bitmap != null) {
-				var c = _state.Clip;
-				_bitmap.Fill ((int)c.Left, (int)c.Top, (int)c.Right, (int)c.Bottom, color.ToArgb ());
-			}
 		}
 
 		public void DrawLine (float startX, float startY, float stopX, float stopY, Paint paint)
@@ -244,16 +204,6 @@ namespace Android.Graphics
 				x -= width;
 			var op = Record (CanvasOperationKind.Text, paint, x, y + paint.Ascent (), x + width, y + paint.Descent ());
 			op.Text = text;
-		}
-
-		public void DrawText (string text, int start, int end, float x, float y, Paint paint)
-		{
-			DrawText (text.Substring (start, end - start), x, y, paint);
-		}
-
-		public void DrawBitmap (Bitmap bitmap, float left, float top, Paint paint)
-		{
-			Record (CanvasOperationKind.Bitmap, paint, left, top, left + bitmap.Width, top + bitmap.Height).Bitmap = bitmap;
 		}
 
 		public void DrawBitmap (Bitmap bitmap, Rect src, RectF dst, Paint paint)

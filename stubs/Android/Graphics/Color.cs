@@ -19,10 +19,6 @@ namespace Android.Graphics
 			B = (byte)argb;
 		}
 
-		public Color (byte r, byte g, byte b) : this (r, g, b, (byte)255)
-		{
-		}
-
 		public Color (byte r, byte g, byte b, byte a)
 		{
 			R = r;
@@ -53,33 +49,11 @@ namespace Android.Graphics
 			return new Color (red, green, blue, alpha);
 		}
 
-		public static Color Rgb (int red, int green, int blue)
-		{
-			return new Color (red, green, blue);
-		}
-
-		public static int GetAlphaComponent (int color) { return (color >> 24) & 0xff; }
-		public static int GetRedComponent (int color) { return (color >> 16) & 0xff; }
-		public static int GetGreenComponent (int color) { return (color >> 8) & 0xff; }
-		public static int GetBlueComponent (int color) { return color & 0xff; }
-
-		public static Color ParseColor (string colorString)
-		{
-			if (string.IsNullOrEmpty (colorString) || colorString [0] != '#' || (colorString.Length != 7 && colorString.Length != 9))
-				throw new Java.Lang.IllegalArgumentException ("Unknown color");
-			uint value = uint.Parse (colorString.Substring (1), NumberStyles.HexNumber);
-			if (colorString.Length == 7)
-				value |= 0xff000000;
-			return new Color ((int)value);
-		}
-
 		public static implicit operator int (Color color)
 		{
 			return color.ToArgb ();
 		}
 
-		public static bool operator == (Color a, Color b) { return a.Equals (b); }
-		public static bool operator != (Color a, Color b) { return !a.Equals (b); }
 		public bool Equals (Color other) { return ToArgb () == other.ToArgb (); }
 		public override bool Equals (object obj) { return obj is Color && Equals ((Color)obj); }
 		public override int GetHashCode () { return ToArgb (); }
@@ -92,12 +66,5 @@ namespace Android.Graphics
 		public static Color Transparent { get { return new Color (0); } }
 		public static Color Black { get { return new Color (0, 0, 0); } }
 		public static Color White { get { return new Color (255, 255, 255); } }
-		public static Color Red { get { return new Color (255, 0, 0); } }
-		public static Color Green { get { return new Color (0, 128, 0); } }
-		public static Color Blue { get { return new Color (0, 0, 255); } }
-		public static Color Yellow { get { return new Color (255, 255, 0); } }
-		public static Color Gray { get { return new Color (128, 128, 128); } }
-		public static Color DarkGray { get { return new Color (169, 169, 169); } }
-		public static Color LightGray { get { return new Color (211, 211, 211); } }
 	}
 }

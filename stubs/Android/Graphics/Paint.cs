@@ -31,19 +31,6 @@ namespace Android.Graphics
 			return width;
 		}
 
-		/// <summary>
-		/// Splits text into lines: a '\n' always breaks; with a width of 0 or more, lines wrap at
-		/// spaces (trailing spaces hang past the edge) and a word wider than a line breaks
-		/// between characters.
-		/// </summary>
-		public static List<string> Wrap (string text, float width, float textSize, float scaleX)
-		{
-			var lines = new List<string> ();
-			foreach (var line in WrapLines (text, width, textSize, scaleX))
-				lines.Add (line.Value);
-			return lines;
-		}
-
 		/// <summary>As Wrap, each line with its start offset in the text.</summary>
 		public static List<KeyValuePair<int, string>> WrapLines (string text, float width, float textSize, float scaleX)
 		{
@@ -105,13 +92,12 @@ namespace Android.Graphics
 	[Flags]
 	public enum PaintFlags
 	{
-		AntiAlias = 1, FilterBitmap = 2, Dither = 4, UnderlineText = 8, StrikeThruText = 16,
-		FakeBoldText = 32, LinearText = 64, SubpixelText = 128
+		AntiAlias = 1, FilterBitmap = 2, FakeBoldText = 32
 	}
 
 	public enum TypefaceStyle
 	{
-		Normal = 0, Bold = 1, Italic = 2, BoldItalic = 3
+		Normal = 0, Bold = 1, Italic = 2
 	}
 
 	public class Typeface : Java.Lang.Object
@@ -137,7 +123,6 @@ namespace Android.Graphics
 		}
 
 		public static Typeface Default { get { return Create ((string)null, TypefaceStyle.Normal); } }
-		public static Typeface DefaultBold { get { return Create ((string)null, TypefaceStyle.Bold); } }
 		public static Typeface SansSerif { get { return Create ("sans-serif", TypefaceStyle.Normal); } }
 		public static Typeface Serif { get { return Create ("serif", TypefaceStyle.Normal); } }
 		public static Typeface Monospace { get { return Create ("monospace", TypefaceStyle.Normal); } }
@@ -169,7 +154,6 @@ namespace Android.Graphics
 
 		public TypefaceStyle Style { get { return _style; } }
 		public bool IsBold { get { return (_style & TypefaceStyle.Bold) != 0; } }
-		public bool IsItalic { get { return (_style & TypefaceStyle.Italic) != 0; } }
 
 		public override string ToString ()
 		{
@@ -182,8 +166,6 @@ namespace Android.Graphics
 		public sealed class TileMode : Java.Lang.Object
 		{
 			public static readonly TileMode Clamp = new TileMode ("CLAMP");
-			public static readonly TileMode Repeat = new TileMode ("REPEAT");
-			public static readonly TileMode Mirror = new TileMode ("MIRROR");
 			readonly string _name;
 			TileMode (string name) { _name = name; }
 			public override string ToString () { return _name; }
@@ -194,11 +176,6 @@ namespace Android.Graphics
 	{
 		public LinearGradient (float x0, float y0, float x1, float y1, Color color0, Color color1, Shader.TileMode tile)
 			: this (x0, y0, x1, y1, new int [] { color0.ToArgb (), color1.ToArgb () }, null, tile)
-		{
-		}
-
-		public LinearGradient (float x0, float y0, float x1, float y1, int color0, int color1, Shader.TileMode tile)
-			: this (x0, y0, x1, y1, new int [] { color0, color1 }, null, tile)
 		{
 		}
 
@@ -233,7 +210,6 @@ namespace Android.Graphics
 		{
 			public static readonly Style Fill = new Style ("FILL");
 			public static readonly Style Stroke = new Style ("STROKE");
-			public static readonly Style FillAndStroke = new Style ("FILL_AND_STROKE");
 			readonly string _name;
 			Style (string name) { _name = name; }
 			public override string ToString () { return _name; }
@@ -346,19 +322,9 @@ namespace Android.Graphics
 
 		public PaintFlags Flags { get; set; }
 
-		public bool AntiAlias {
-			get { return (Flags & PaintFlags.AntiAlias) != 0; }
-			set { Flags = value ? Flags | PaintFlags.AntiAlias : Flags & ~PaintFlags.AntiAlias; }
-		}
-
 		public bool FakeBoldText {
 			get { return (Flags & PaintFlags.FakeBoldText) != 0; }
 			set { Flags = value ? Flags | PaintFlags.FakeBoldText : Flags & ~PaintFlags.FakeBoldText; }
-		}
-
-		public bool UnderlineText {
-			get { return (Flags & PaintFlags.UnderlineText) != 0; }
-			set { Flags = value ? Flags | PaintFlags.UnderlineText : Flags & ~PaintFlags.UnderlineText; }
 		}
 
 		public Color Color { get; set; }
@@ -368,12 +334,6 @@ namespace Android.Graphics
 			set { var c = Color; c.A = (byte)Math.Max (0, Math.Min (255, value)); Color = c; }
 		}
 
-		public void SetARGB (int a, int r, int g, int b)
-		{
-			Color = new Color (r, g, b, a);
-		}
-
-		public Style GetStyle () { return _style; }
 		public void SetStyle (Style style) { _style = style ?? Style.Fill; }
 
 		public float StrokeWidth { get; set; }
@@ -436,42 +396,6 @@ namespace Android.Graphics
 			return FontModel.Measure (text, start, end, TextSize, TextScaleX);
 		}
 
-		public float MeasureText (char [] text, int index, int count)
-		{
-			return MeasureText (new string (text, index, count));
-		}
-
-		public int GetTextWidths (string text, float [] widths)
-		{
-			for (int i = 0; i < text.Length; i++)
-				widths [i] = FontModel.Advance (text [i], TextSize, TextScaleX);
-			return text.Length;
-		}
-
-		/// <summary>How many characters fit in maxWidth, measuring from the start (or the end).</summary>
-		public int BreakText (string text, bool measureForwards, float maxWidth, float [] measuredWidth)
-		{
-			float width = 0;
-			int count = 0;
-			for (int k = 0; k < text.Length; k++) {
-				char c = text [measureForwards ? k : text.Length - 1 - k];
-				float advance = FontModel.Advance (c, TextSize, TextScaleX);
-				if (width + advance > maxWidth)
-					break;
-				width += advance;
-				count++;
-			}
-			if (measuredWidth != null && measuredWidth.Length > 0)
-				measuredWidth [0] = width;
-			return count;
-		}
-
-		public void GetTextBounds (string text, int start, int end, Rect bounds)
-		{
-			var fm = GetFontMetrics ();
-			bounds.Set (0, (int)Math.Floor (fm.Ascent), (int)Math.Ceiling (MeasureText (text, start, end)), (int)Math.Ceiling (fm.Descent));
-		}
-
 		public float Ascent () { return FontModel.AscentFactor * TextSize; }
 		public float Descent () { return FontModel.DescentFactor * TextSize; }
 		public float FontSpacing { get { return Descent () - Ascent (); } }
@@ -491,13 +415,6 @@ namespace Android.Graphics
 				metrics.Leading = 0;
 			}
 			return FontSpacing;
-		}
-
-		public FontMetricsInt GetFontMetricsInt ()
-		{
-			var fm = new FontMetricsInt ();
-			GetFontMetricsInt (fm);
-			return fm;
 		}
 
 		/// <summary>Rounded metrics; the returned spacing is round(1.2 x size), the line height TextView uses.</summary>

@@ -6,7 +6,7 @@ namespace Android.Graphics
 {
 	public enum PathSegmentKind
 	{
-		MoveTo, LineTo, QuadTo, CubicTo, ArcTo, AddArc, AddRect, AddOval, AddCircle, AddRoundRect, Close
+		MoveTo, LineTo, QuadTo, CubicTo, ArcTo, AddCircle, Close
 	}
 
 	/// <summary>Stand-in record of one path call with its arguments, offset already applied.</summary>
@@ -23,18 +23,9 @@ namespace Android.Graphics
 
 	public class Path : Java.Lang.Object
 	{
-		public sealed class Direction : Java.Lang.Object
-		{
-			public static readonly Direction Cw = new Direction ();
-			public static readonly Direction Ccw = new Direction ();
-		}
-
 		public sealed class FillType : Java.Lang.Object
 		{
 			public static readonly FillType Winding = new FillType ();
-			public static readonly FillType EvenOdd = new FillType ();
-			public static readonly FillType InverseWinding = new FillType ();
-			public static readonly FillType InverseEvenOdd = new FillType ();
 		}
 
 		readonly List<PathSegment> _segments = new List<PathSegment> ();
@@ -53,14 +44,7 @@ namespace Android.Graphics
 			Set (src);
 		}
 
-		/// <summary>Stand-in record of the figures, in order.</summary>
-		public IList<PathSegment> Segments { get { return _segments; } }
-
 		FillType Fill;
-		public void SetFillType (FillType fillType) { Fill = fillType; }
-		public FillType GetFillType () { return Fill; }
-
-		public bool IsEmpty { get { return _segments.Count == 0; } }
 
 		public void Set (Path src)
 		{
@@ -84,8 +68,6 @@ namespace Android.Graphics
 			_hasLast = false;
 			_lastX = _lastY = _startX = _startY = 0;
 		}
-
-		public void Rewind () { Reset (); }
 
 		void Add (PathSegmentKind kind, params float [] values)
 		{
@@ -115,8 +97,6 @@ namespace Android.Graphics
 			_hasLast = true;
 		}
 
-		public void RMoveTo (float dx, float dy) { MoveTo (_lastX + dx, _lastY + dy); }
-
 		public void LineTo (float x, float y)
 		{
 			EnsureStart ();
@@ -124,29 +104,6 @@ namespace Android.Graphics
 			Point (x, y);
 			_lastX = x;
 			_lastY = y;
-		}
-
-		public void RLineTo (float dx, float dy) { LineTo (_lastX + dx, _lastY + dy); }
-
-		public void QuadTo (float x1, float y1, float x2, float y2)
-		{
-			EnsureStart ();
-			Add (PathSegmentKind.QuadTo, x1, y1, x2, y2);
-			Point (x1, y1);
-			Point (x2, y2);
-			_lastX = x2;
-			_lastY = y2;
-		}
-
-		public void CubicTo (float x1, float y1, float x2, float y2, float x3, float y3)
-		{
-			EnsureStart ();
-			Add (PathSegmentKind.CubicTo, x1, y1, x2, y2, x3, y3);
-			Point (x1, y1);
-			Point (x2, y2);
-			Point (x3, y3);
-			_lastX = x3;
-			_lastY = y3;
 		}
 
 		void ArcPoints (float left, float top, float right, float bottom, float startAngle, float sweepAngle,
@@ -184,99 +141,6 @@ namespace Android.Graphics
 		public void ArcTo (RectF oval, float startAngle, float sweepAngle, bool forceMoveTo)
 		{
 			ArcTo (oval.Left, oval.Top, oval.Right, oval.Bottom, startAngle, sweepAngle, forceMoveTo);
-		}
-
-		public void ArcTo (RectF oval, float startAngle, float sweepAngle)
-		{
-			ArcTo (oval, startAngle, sweepAngle, false);
-		}
-
-		public void AddArc (float left, float top, float right, float bottom, float startAngle, float sweepAngle)
-		{
-			Add (PathSegmentKind.AddArc, left, top, right, bottom, startAngle, sweepAngle);
-			float sx, sy, ex, ey;
-			ArcPoints (left, top, right, bottom, startAngle, sweepAngle, out sx, out sy, out ex, out ey);
-			_startX = sx;
-			_startY = sy;
-			_lastX = ex;
-			_lastY = ey;
-			_hasLast = true;
-		}
-
-		public void AddArc (RectF oval, float startAngle, float sweepAngle)
-		{
-			AddArc (oval.Left, oval.Top, oval.Right, oval.Bottom, startAngle, sweepAngle);
-		}
-
-		public void AddRect (float left, float top, float right, float bottom, Direction dir)
-		{
-			Add (PathSegmentKind.AddRect, left, top, right, bottom);
-			Point (left, top);
-			Point (right, bottom);
-			_lastX = _startX = left;
-			_lastY = _startY = top;
-			_hasLast = true;
-		}
-
-		public void AddRect (RectF rect, Direction dir) { AddRect (rect.Left, rect.Top, rect.Right, rect.Bottom, dir); }
-
-		public void AddOval (float left, float top, float right, float bottom, Direction dir)
-		{
-			Add (PathSegmentKind.AddOval, left, top, right, bottom);
-			Point (left, top);
-			Point (right, bottom);
-			_lastX = _startX = right;
-			_lastY = _startY = (top + bottom) / 2;
-			_hasLast = true;
-		}
-
-		public void AddOval (RectF oval, Direction dir) { AddOval (oval.Left, oval.Top, oval.Right, oval.Bottom, dir); }
-
-		public void AddCircle (float x, float y, float radius, Direction dir)
-		{
-			Add (PathSegmentKind.AddCircle, x, y, radius);
-			Point (x - radius, y - radius);
-			Point (x + radius, y + radius);
-			_lastX = _startX = x + radius;
-			_lastY = _startY = y;
-			_hasLast = true;
-		}
-
-		public void AddRoundRect (RectF rect, float rx, float ry, Direction dir)
-		{
-			Add (PathSegmentKind.AddRoundRect, rect.Left, rect.Top, rect.Right, rect.Bottom, rx, ry);
-			Point (rect.Left, rect.Top);
-			Point (rect.Right, rect.Bottom);
-			_lastX = _startX = rect.Left;
-			_lastY = _startY = rect.Top;
-			_hasLast = true;
-		}
-
-		public void AddPath (Path src)
-		{
-			AddPath (src, 0, 0);
-		}
-
-		public void AddPath (Path src, float dx, float dy)
-		{
-			var copy = new Path (src);
-			copy.Offset (dx, dy);
-			_segments.AddRange (copy._segments);
-			_points.AddRange (copy._points);
-			if (copy._hasLast) {
-				_lastX = copy._lastX;
-				_lastY = copy._lastY;
-				_hasLast = true;
-			}
-		}
-
-		public void Close ()
-		{
-			if (_segments.Count == 0)
-				return;
-			Add (PathSegmentKind.Close);
-			_lastX = _startX;
-			_lastY = _startY;
 		}
 
 		public void Offset (float dx, float dy)

@@ -23,55 +23,12 @@ namespace Android.Graphics
 		{
 		}
 
-		public int Width () { return Right - Left; }
-		public int Height () { return Bottom - Top; }
-		public int CenterX () { return (Left + Right) >> 1; }
-		public int CenterY () { return (Top + Bottom) >> 1; }
-		public float ExactCenterX () { return (Left + Right) * 0.5f; }
-		public float ExactCenterY () { return (Top + Bottom) * 0.5f; }
-		public bool IsEmpty { get { return Left >= Right || Top >= Bottom; } }
-
 		public void Set (int left, int top, int right, int bottom)
 		{
 			Left = left;
 			Top = top;
 			Right = right;
 			Bottom = bottom;
-		}
-
-		public void Set (Rect r) { Set (r.Left, r.Top, r.Right, r.Bottom); }
-		public void SetEmpty () { Set (0, 0, 0, 0); }
-
-		public void Offset (int dx, int dy)
-		{
-			Left += dx;
-			Right += dx;
-			Top += dy;
-			Bottom += dy;
-		}
-
-		public void Inset (int dx, int dy)
-		{
-			Left += dx;
-			Right -= dx;
-			Top += dy;
-			Bottom -= dy;
-		}
-
-		public bool Contains (int x, int y)
-		{
-			return Left < Right && Top < Bottom && x >= Left && x < Right && y >= Top && y < Bottom;
-		}
-
-		public bool Intersect (Rect r) { return Intersect (r.Left, r.Top, r.Right, r.Bottom); }
-
-		public bool Intersect (int left, int top, int right, int bottom)
-		{
-			if (Left < right && left < Right && Top < bottom && top < Bottom) {
-				Set (Math.Max (Left, left), Math.Max (Top, top), Math.Min (Right, right), Math.Min (Bottom, bottom));
-				return true;
-			}
-			return false;
 		}
 
 		public override bool Equals (object obj)
@@ -126,17 +83,6 @@ namespace Android.Graphics
 			Bottom = bottom;
 		}
 
-		public void Set (RectF r) { Set (r.Left, r.Top, r.Right, r.Bottom); }
-		public void SetEmpty () { Set (0, 0, 0, 0); }
-
-		public void Offset (float dx, float dy)
-		{
-			Left += dx;
-			Right += dx;
-			Top += dy;
-			Bottom += dy;
-		}
-
 		public void Inset (float dx, float dy)
 		{
 			Left += dx;
@@ -145,22 +91,12 @@ namespace Android.Graphics
 			Bottom -= dy;
 		}
 
-		public bool Contains (float x, float y)
-		{
-			return Left < Right && Top < Bottom && x >= Left && x < Right && y >= Top && y < Bottom;
-		}
-
 		public void Union (float x, float y)
 		{
 			Left = Math.Min (Left, x);
 			Top = Math.Min (Top, y);
 			Right = Math.Max (Right, x);
 			Bottom = Math.Max (Bottom, y);
-		}
-
-		public void Round (Rect dst)
-		{
-			dst.Set ((int)Math.Round (Left), (int)Math.Round (Top), (int)Math.Round (Right), (int)Math.Round (Bottom));
 		}
 
 		public override bool Equals (object obj)
@@ -177,16 +113,6 @@ namespace Android.Graphics
 		}
 	}
 
-	public class Point : Java.Lang.Object
-	{
-		public int X;
-		public int Y;
-
-		public Point () { }
-		public Point (int x, int y) { X = x; Y = y; }
-		public void Set (int x, int y) { X = x; Y = y; }
-	}
-
 	public class PointF : Java.Lang.Object
 	{
 		public float X;
@@ -194,6 +120,5 @@ namespace Android.Graphics
 
 		public PointF () { }
 		public PointF (float x, float y) { X = x; Y = y; }
-		public void Set (float x, float y) { X = x; Y = y; }
 	}
 }

@@ -45,7 +45,6 @@ namespace Android.Host
 		public int ScreenWidth { get { return HostState.Metrics.WidthPixels; } }
 		public int ScreenHeight { get { return HostState.Metrics.HeightPixels; } }
 		public float Density { get { return HostState.Metrics.Density; } }
-		public Android.Util.DisplayMetrics DisplayMetrics { get { return HostState.Metrics; } }
 
 		/// <summary>Changes the screen (e.g. a rotation): the activity gets OnConfigurationChanged and the windows are laid out again.</summary>
 		public void SetScreenSize (int widthPx, int heightPx)
@@ -54,16 +53,6 @@ namespace Android.Host
 			if (_activity != null)
 				_activity.OnConfigurationChanged (HostState.Configuration);
 			Layout ();
-		}
-
-		public string PackageName {
-			get { return HostState.PackageName; }
-			set { HostState.PackageName = value; }
-		}
-
-		public BuildVersionCodes SdkInt {
-			get { return Build.VERSION.SdkInt; }
-			set { Build.VERSION.SdkInt = value; }
 		}
 
 		public string AndroidId {
@@ -76,9 +65,6 @@ namespace Android.Host
 		{
 			HostState.NetworkType = connected ? type : (ConnectivityType?)null;
 		}
-
-		/// <summary>URI schemes that some app opens (http, https, market and mailto at first).</summary>
-		public ISet<string> ResolvableSchemes { get { return HostState.ResolvableSchemes; } }
 
 		/// <summary>The app's private files folder root (FilesDir and CacheDir are below it).</summary>
 		public string FilesRoot { get { return HostState.Root; } }
@@ -123,24 +109,6 @@ namespace Android.Host
 			RunLooper ();
 		}
 
-		public void Resume ()
-		{
-			if (_activity == null || _resumed)
-				return;
-			_activity.PerformResume ();
-			_resumed = true;
-			RunLooper ();
-		}
-
-		/// <summary>Asks the activity to save its state, as Android does before stopping it.</summary>
-		public Bundle SaveInstanceState ()
-		{
-			var bundle = new Bundle ();
-			if (_activity != null)
-				_activity.PerformSaveInstanceState (bundle);
-			return bundle;
-		}
-
 		/// <summary>Pause (if resumed), OnStop and OnDestroy; the activity's windows go.</summary>
 		public void Destroy ()
 		{
@@ -171,15 +139,6 @@ namespace Android.Host
 			}
 			return count;
 		}
-
-		/// <summary>Moves the looper's clock on, running delayed work as it falls due.</summary>
-		public int AdvanceTime (long millis)
-		{
-			int count = _looper.Advance (millis);
-			return count + RunLooper ();
-		}
-
-		public int PendingWork { get { return _looper.PendingCount; } }
 
 		bool LayoutRequested ()
 		{
@@ -229,27 +188,12 @@ namespace Android.Host
 			return View.MeasureSpec.MakeMeasureSpec (screen, size == ViewGroup.LayoutParams.MatchParent ? MeasureSpecMode.Exactly : MeasureSpecMode.AtMost);
 		}
 
-		/// <summary>Whether any shown view was invalidated since it was last drawn.</summary>
-		public bool NeedsRedraw { get { return HostState.Windows.Any (w => w.Decor.Dirty); } }
-
 		/// <summary>Draws the activity's window to a recording canvas of the screen size.</summary>
 		public Canvas Draw ()
 		{
 			var canvas = new Canvas (ScreenWidth, ScreenHeight);
 			if (_activity != null)
 				_activity.Window.DecorView.Draw (canvas);
-			return canvas;
-		}
-
-		/// <summary>Draws the shown dialog's window to a recording canvas of its size, or null.</summary>
-		public Canvas DrawDialog ()
-		{
-			var dialog = ShownDialog;
-			if (dialog == null)
-				return null;
-			var decor = dialog.Window.DecorView;
-			var canvas = new Canvas (decor.Width, decor.Height);
-			decor.Draw (canvas);
 			return canvas;
 		}
 
@@ -394,13 +338,6 @@ namespace Android.Host
 			return true;
 		}
 
-		public void PressBack ()
-		{
-			PressKey (Keycode.Back);
-		}
-
-		public bool SoftKeyboardShown { get { return HostState.InputMethodManager.SoftInputShown; } }
-
 		/// <summary>The focused view of the top window.</summary>
 		public View FocusedView {
 			get {
@@ -456,17 +393,6 @@ namespace Android.Host
 			}
 		}
 
-		/// <summary>Where the dialog's window is on the screen.</summary>
-		public Rect DialogBounds {
-			get {
-				var dialog = ShownDialog;
-				if (dialog == null)
-					return null;
-				var w = dialog.Window;
-				return new Rect (w.ScreenLeft, w.ScreenTop, w.ScreenLeft + w.DecorView.Width, w.ScreenTop + w.DecorView.Height);
-			}
-		}
-
 		public void LayoutDialog ()
 		{
 			var dialog = ShownDialog;
@@ -506,7 +432,6 @@ namespace Android.Host
 
 		// Records
 
-		public IList<string> Toasts { get { return HostState.Toasts; } }
 		public string LastToast { get { return HostState.Toasts.Count > 0 ? HostState.Toasts [HostState.Toasts.Count - 1] : null; } }
 		public IList<Intent> StartedIntents { get { return HostState.StartedIntents; } }
 		public IList<string> LogLines { get { return HostState.LogLines; } }

@@ -8,8 +8,6 @@ namespace Java.Lang
 	/// <summary>Base of every Java-peered type; here a plain managed object.</summary>
 	public class Object : IDisposable
 	{
-		public IntPtr Handle { get { return IntPtr.Zero; } }
-
 		public void Dispose ()
 		{
 			Dispose (true);
@@ -36,7 +34,6 @@ namespace Java.Lang
 		}
 
 		public string Name { get { return Type.FullName; } }
-		public string SimpleName { get { return Type.Name; } }
 	}
 
 	public interface ICharSequence : IEnumerable<char>

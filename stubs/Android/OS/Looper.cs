@@ -71,14 +71,6 @@ namespace Android.OS
 			}
 		}
 
-		internal void Remove (Handler target, Action action)
-		{
-			lock (_lock)
-				_queue.RemoveAll (m => m.Target == target && m.Action == action);
-		}
-
-		internal int PendingCount { get { lock (_lock) return _queue.Count; } }
-
 		/// <summary>Runs every message that is due, including those that running ones post.</summary>
 		internal int RunDue ()
 		{
@@ -100,30 +92,6 @@ namespace Android.OS
 				next.Action ();
 				count++;
 			}
-		}
-
-		/// <summary>Moves the clock on by the given time, running delayed messages as they fall due.</summary>
-		internal int Advance (long millis)
-		{
-			long end;
-			lock (_lock)
-				end = _now + millis;
-			int count = RunDue ();
-			while (true) {
-				long nextWhen = long.MaxValue;
-				lock (_lock) {
-					foreach (var m in _queue)
-						if (m.When > _now && m.When <= end && m.When < nextWhen)
-							nextWhen = m.When;
-					if (nextWhen == long.MaxValue) {
-						_now = end;
-						break;
-					}
-					_now = nextWhen;
-				}
-				count += RunDue ();
-			}
-			return count + RunDue ();
 		}
 	}
 
@@ -148,17 +116,6 @@ namespace Android.OS
 		{
 			_looper.Enqueue (this, action, 0);
 			return true;
-		}
-
-		public bool PostDelayed (Action action, long delayMillis)
-		{
-			_looper.Enqueue (this, action, delayMillis);
-			return true;
-		}
-
-		public void RemoveCallbacks (Action action)
-		{
-			_looper.Remove (this, action);
 		}
 	}
 

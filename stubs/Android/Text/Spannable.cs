@@ -10,31 +10,20 @@ namespace Android.Text
 {
 	public enum SpanTypes
 	{
-		InclusiveExclusive = 17, InclusiveInclusive = 18, ExclusiveExclusive = 33, ExclusiveInclusive = 34,
-		MarkMark = 17, MarkPoint = 18, PointMark = 33, PointPoint = 34, Paragraph = 51, Composing = 256
+		InclusiveInclusive = 18, ExclusiveExclusive = 33, ExclusiveInclusive = 34
 	}
 
 	[Flags]
 	public enum InputTypes
 	{
-		Null = 0, ClassText = 1, ClassNumber = 2, ClassPhone = 3, ClassDatetime = 4, MaskClass = 15,
-		MaskVariation = 4080, MaskFlags = 16773120,
-		TextVariationNormal = 0, TextVariationUri = 16, TextVariationEmailAddress = 32, TextVariationEmailSubject = 48,
-		TextVariationShortMessage = 64, TextVariationLongMessage = 80, TextVariationPersonName = 96,
-		TextVariationPostalAddress = 112, TextVariationPassword = 128, TextVariationVisiblePassword = 144,
-		TextVariationWebEditText = 160, TextVariationFilter = 176, TextVariationPhonetic = 192,
-		TextFlagCapCharacters = 4096, TextFlagCapWords = 8192, TextFlagCapSentences = 16384,
-		TextFlagAutoCorrect = 32768, TextFlagAutoComplete = 65536, TextFlagMultiLine = 131072,
-		TextFlagImeMultiLine = 262144, TextFlagNoSuggestions = 524288,
-		NumberVariationNormal = 0, NumberVariationPassword = 16, NumberFlagSigned = 4096, NumberFlagDecimal = 8192
+		Null = 0, ClassText = 1, ClassNumber = 2, MaskClass = 15, TextVariationUri = 16,
+		TextFlagCapSentences = 16384, TextFlagMultiLine = 131072, TextFlagNoSuggestions = 524288,
+		NumberFlagSigned = 4096, NumberFlagDecimal = 8192
 	}
 
 	public interface ISpanned : ICharSequence
 	{
 		Java.Lang.Object [] GetSpans (int start, int end, Class type);
-		int GetSpanStart (Java.Lang.Object tag);
-		int GetSpanEnd (Java.Lang.Object tag);
-		SpanTypes GetSpanFlags (Java.Lang.Object tag);
 	}
 
 	public interface ISpannable : ISpanned
@@ -46,21 +35,13 @@ namespace Android.Text
 	public interface IEditable : ISpannable
 	{
 		IEditable Append (ICharSequence text);
-		IEditable Append (char text);
-		void Clear ();
-		void ClearSpans ();
 		IEditable Delete (int st, int en);
-		IEditable Insert (int where, ICharSequence text);
 		IEditable Replace (int st, int en, ICharSequence text);
-		IEditable Replace (int st, int en, ICharSequence source, int start, int end);
-		IInputFilter [] GetFilters ();
 		void SetFilters (IInputFilter [] filters);
 	}
 
 	public static class EditableExtensions
 	{
-		public static IEditable Append (this IEditable self, string text) { return self.Append (new Java.Lang.String (text)); }
-		public static IEditable Insert (this IEditable self, int where, string text) { return self.Insert (where, new Java.Lang.String (text)); }
 		public static IEditable Replace (this IEditable self, int st, int en, string text) { return self.Replace (st, en, new Java.Lang.String (text)); }
 	}
 
@@ -127,12 +108,6 @@ namespace Android.Text
 		}
 
 		public IEditable Editable { get; private set; }
-	}
-
-	public static class TextUtils
-	{
-		public static bool IsEmpty (string str) { return string.IsNullOrEmpty (str); }
-		public static bool IsEmpty (ICharSequence str) { return str == null || str.Length () == 0; }
 	}
 
 	/// <summary>Shared span bookkeeping of SpannableString and SpannableStringBuilder.</summary>
@@ -205,10 +180,6 @@ namespace Android.Text
 			}
 			return found.ToArray ();
 		}
-
-		public int GetSpanStart (Java.Lang.Object tag) { var s = Find (tag); return s != null ? s.Start : -1; }
-		public int GetSpanEnd (Java.Lang.Object tag) { var s = Find (tag); return s != null ? s.End : -1; }
-		public SpanTypes GetSpanFlags (Java.Lang.Object tag) { var s = Find (tag); return s != null ? s.Flags : 0; }
 	}
 
 	public class SpannableString : SpannableBase
@@ -218,14 +189,6 @@ namespace Android.Text
 		public SpannableString (string source)
 		{
 			_text = source ?? "";
-		}
-
-		public SpannableString (ICharSequence source) : this (source != null ? source.ToString () : "")
-		{
-			var spanned = source as SpannableBase;
-			if (spanned != null)
-				foreach (var s in spanned.Spans)
-					SetSpan (s.What, s.Start, s.End, s.Flags);
 		}
 
 		internal override string Content { get { return _text; } }
@@ -257,19 +220,13 @@ namespace Android.Text
 
 		internal override string Content { get { return _text.ToString (); } }
 
-		public IInputFilter [] GetFilters () { return _filters; }
 		public void SetFilters (IInputFilter [] filters) { _filters = filters ?? new IInputFilter [0]; }
 
 		public IEditable Append (ICharSequence text) { return Replace (Length (), Length (), text); }
-		public IEditable Append (string text) { return Append (new Java.Lang.String (text)); }
-		public IEditable Append (char text) { return Append (text.ToString ()); }
 		public IEditable Insert (int where, ICharSequence text) { return Replace (where, where, text); }
 		public IEditable Insert (int where, string text) { return Insert (where, new Java.Lang.String (text)); }
 		public IEditable Delete (int st, int en) { return Replace (st, en, new Java.Lang.String ("")); }
-		public IEditable Replace (int st, int en, string text) { return Replace (st, en, new Java.Lang.String (text)); }
 		public IEditable Replace (int st, int en, ICharSequence text) { return Replace (st, en, text, 0, text.Length ()); }
-		public void Clear () { Replace (0, Length (), new Java.Lang.String ("")); }
-		public void ClearSpans () { Spans.Clear (); }
 
 		public IEditable Replace (int st, int en, ICharSequence source, int start, int end)
 		{

@@ -6,7 +6,7 @@ namespace Android.Util
 {
 	public enum LogPriority
 	{
-		Verbose = 2, Debug = 3, Info = 4, Warn = 5, Error = 6, Assert = 7
+		Debug = 3, Info = 4, Warn = 5, Error = 6, Assert = 7
 	}
 
 	public static class Log
@@ -20,23 +20,14 @@ namespace Android.Util
 			return line.Length;
 		}
 
-		public static int Verbose (string tag, string msg) { return WriteLine (LogPriority.Verbose, tag, msg); }
 		public static int Debug (string tag, string msg) { return WriteLine (LogPriority.Debug, tag, msg); }
 		public static int Info (string tag, string msg) { return WriteLine (LogPriority.Info, tag, msg); }
 		public static int Warn (string tag, string msg) { return WriteLine (LogPriority.Warn, tag, msg); }
 		public static int Error (string tag, string msg) { return WriteLine (LogPriority.Error, tag, msg); }
-		public static int Wtf (string tag, string msg) { return WriteLine (LogPriority.Assert, tag, msg); }
-
-		public static int Verbose (string tag, string format, params object [] args) { return Verbose (tag, string.Format (format, args)); }
-		public static int Debug (string tag, string format, params object [] args) { return Debug (tag, string.Format (format, args)); }
-		public static int Info (string tag, string format, params object [] args) { return Info (tag, string.Format (format, args)); }
-		public static int Warn (string tag, string format, params object [] args) { return Warn (tag, string.Format (format, args)); }
-		public static int Error (string tag, string format, params object [] args) { return Error (tag, string.Format (format, args)); }
 	}
 
 	public enum DisplayMetricsDensity
 	{
-		Low = 120, Medium = 160, Default = 160, Tv = 213, High = 240, Xhigh = 320, Xxhigh = 480, Xxxhigh = 640
 	}
 
 	public class DisplayMetrics : Java.Lang.Object
@@ -48,22 +39,11 @@ namespace Android.Util
 		public int HeightPixels;
 		public float Xdpi;
 		public float Ydpi;
-
-		public void SetTo (DisplayMetrics o)
-		{
-			Density = o.Density;
-			DensityDpi = o.DensityDpi;
-			ScaledDensity = o.ScaledDensity;
-			WidthPixels = o.WidthPixels;
-			HeightPixels = o.HeightPixels;
-			Xdpi = o.Xdpi;
-			Ydpi = o.Ydpi;
-		}
 	}
 
 	public enum ComplexUnitType
 	{
-		Px = 0, Dip = 1, Sp = 2, Pt = 3, In = 4, Mm = 5
+		Dip = 1, Sp = 2, Pt = 3, In = 4, Mm = 5
 	}
 
 	public static class TypedValue

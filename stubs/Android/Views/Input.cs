@@ -5,16 +5,13 @@ namespace Android.Views
 {
 	public enum MotionEventActions
 	{
-		Down = 0, Up = 1, Move = 2, Cancel = 3, Outside = 4, PointerDown = 5, PointerUp = 6,
-		HoverMove = 7, Scroll = 8, HoverEnter = 9, HoverExit = 10, Mask = 255
+		Down = 0, Up = 1, Move = 2, Cancel = 3, Mask = 255
 	}
 
 	[Flags]
 	public enum MetaKeyStates
 	{
-		None = 0, ShiftOn = 1, AltOn = 2, SymOn = 4, FunctionOn = 8, AltLeftOn = 16, AltRightOn = 32,
-		ShiftLeftOn = 64, ShiftRightOn = 128, CtrlOn = 4096, CtrlLeftOn = 8192, CtrlRightOn = 16384,
-		MetaOn = 65536, CapsLockOn = 1048576, NumLockOn = 2097152
+		None = 0, ShiftOn = 1, CapsLockOn = 1048576
 	}
 
 	public enum KeyEventActions
@@ -24,24 +21,17 @@ namespace Android.Views
 
 	public enum Keycode
 	{
-		Unknown = 0, SoftLeft = 1, SoftRight = 2, Home = 3, Back = 4, Call = 5, Endcall = 6,
-		Num0 = 7, Num1 = 8, Num2 = 9, Num3 = 10, Num4 = 11, Num5 = 12, Num6 = 13, Num7 = 14, Num8 = 15, Num9 = 16,
-		Star = 17, Pound = 18, DpadUp = 19, DpadDown = 20, DpadLeft = 21, DpadRight = 22, DpadCenter = 23,
-		VolumeUp = 24, VolumeDown = 25, Power = 26, Camera = 27, Clear = 28,
-		A = 29, B = 30, C = 31, D = 32, E = 33, F = 34, G = 35, H = 36, I = 37, J = 38, K = 39, L = 40, M = 41,
-		N = 42, O = 43, P = 44, Q = 45, R = 46, S = 47, T = 48, U = 49, V = 50, W = 51, X = 52, Y = 53, Z = 54,
-		Comma = 55, Period = 56, AltLeft = 57, AltRight = 58, ShiftLeft = 59, ShiftRight = 60, Tab = 61,
-		Space = 62, Sym = 63, Explorer = 64, Envelope = 65, Enter = 66, Del = 67, Grave = 68, Minus = 69,
-		Equals = 70, LeftBracket = 71, RightBracket = 72, Backslash = 73, Semicolon = 74, Apostrophe = 75,
-		Slash = 76, At = 77, Num = 78, Headsethook = 79, Focus = 80, Plus = 81, Menu = 82, Notification = 83,
-		Search = 84, PageUp = 92, PageDown = 93, Escape = 111, ForwardDel = 112, CtrlLeft = 113, CtrlRight = 114,
-		CapsLock = 115, ScrollLock = 116, MetaLeft = 117, MetaRight = 118, Function = 119, Sysrq = 120,
-		Break = 121, MoveHome = 122, MoveEnd = 123, Insert = 124, Forward = 125,
-		F1 = 131, F2 = 132, F3 = 133, F4 = 134, F5 = 135, F6 = 136, F7 = 137, F8 = 138, F9 = 139, F10 = 140,
-		F11 = 141, F12 = 142, NumLock = 143, Numpad0 = 144, Numpad1 = 145, Numpad2 = 146, Numpad3 = 147,
-		Numpad4 = 148, Numpad5 = 149, Numpad6 = 150, Numpad7 = 151, Numpad8 = 152, Numpad9 = 153,
-		NumpadDivide = 154, NumpadMultiply = 155, NumpadSubtract = 156, NumpadAdd = 157, NumpadDot = 158,
-		NumpadComma = 159, NumpadEnter = 160, NumpadEquals = 161
+		Unknown = 0, Back = 4, Num0 = 7, Num1 = 8, Num2 = 9, Num3 = 10, Num4 = 11, Num5 = 12, Num6 = 13,
+		Num7 = 14, Num8 = 15, Num9 = 16, Star = 17, Pound = 18, DpadUp = 19, DpadDown = 20, DpadLeft = 21,
+		DpadRight = 22, DpadCenter = 23, A = 29, B = 30, C = 31, D = 32, E = 33, F = 34, G = 35, H = 36,
+		I = 37, J = 38, K = 39, L = 40, M = 41, N = 42, O = 43, P = 44, Q = 45, R = 46, S = 47, T = 48,
+		U = 49, V = 50, W = 51, X = 52, Y = 53, Z = 54, Comma = 55, Period = 56, Tab = 61, Space = 62,
+		Enter = 66, Del = 67, Grave = 68, Minus = 69, Equals = 70, LeftBracket = 71, RightBracket = 72,
+		Backslash = 73, Semicolon = 74, Apostrophe = 75, Slash = 76, At = 77, Plus = 81, PageUp = 92,
+		PageDown = 93, Escape = 111, ForwardDel = 112, MoveHome = 122, MoveEnd = 123, Numpad0 = 144,
+		Numpad1 = 145, Numpad2 = 146, Numpad3 = 147, Numpad4 = 148, Numpad5 = 149, Numpad6 = 150,
+		Numpad7 = 151, Numpad8 = 152, Numpad9 = 153, NumpadDivide = 154, NumpadMultiply = 155,
+		NumpadSubtract = 156, NumpadAdd = 157, NumpadDot = 158, NumpadEnter = 160, NumpadEquals = 161
 	}
 
 	public sealed class MotionEvent : Java.Lang.Object
@@ -73,31 +63,16 @@ namespace Android.Views
 		public long DownTime { get; private set; }
 		public long EventTime { get; private set; }
 		public MetaKeyStates MetaState { get; private set; }
-		public int PointerCount { get { return 1; } }
 		public float RawX { get; private set; }
 		public float RawY { get; private set; }
-		public float X { get { return _x; } }
-		public float Y { get { return _y; } }
 
 		public float GetX () { return _x; }
 		public float GetY () { return _y; }
-		public float GetX (int pointerIndex) { return _x; }
-		public float GetY (int pointerIndex) { return _y; }
 
 		public void OffsetLocation (float deltaX, float deltaY)
 		{
 			_x += deltaX;
 			_y += deltaY;
-		}
-
-		public void SetLocation (float x, float y)
-		{
-			_x = x;
-			_y = y;
-		}
-
-		public void Recycle ()
-		{
 		}
 
 		public override string ToString ()
@@ -136,11 +111,6 @@ namespace Android.Views
 		public long DownTime { get; private set; }
 		public long EventTime { get; private set; }
 		public string Characters { get; private set; }
-		public bool IsShiftPressed { get { return (MetaState & MetaKeyStates.ShiftOn) != 0; } }
-		public bool IsCtrlPressed { get { return (MetaState & MetaKeyStates.CtrlOn) != 0; } }
-		public bool IsAltPressed { get { return (MetaState & MetaKeyStates.AltOn) != 0; } }
-		public int UnicodeChar { get { return GetUnicodeChar (MetaState); } }
-		public bool IsPrintingKey { get { return GetUnicodeChar (MetaKeyStates.None) != 0 && KeyCode != Keycode.Enter && KeyCode != Keycode.Tab; } }
 
 		const string ShiftedDigits = ")!@#$%^&*(";
 
@@ -180,13 +150,6 @@ namespace Android.Views
 			case Keycode.NumpadSubtract: return '-';
 			case Keycode.NumpadDivide: return '/';
 			default: return 0;
-			}
-		}
-
-		public char DisplayLabel {
-			get {
-				int c = GetUnicodeChar (MetaKeyStates.ShiftOn);
-				return c == 0 ? '\0' : char.ToUpperInvariant ((char)c);
 			}
 		}
 

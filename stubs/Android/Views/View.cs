@@ -21,21 +21,19 @@ namespace Android.Views
 
 	public enum FocusSearchDirection
 	{
-		Backward = 1, Forward = 2, Left = 17, Up = 33, Right = 66, Down = 130
+		Down = 130
 	}
 
 	[Flags]
 	public enum GravityFlags
 	{
-		NoGravity = 0, CenterHorizontal = 1, Left = 3, Right = 5, FillHorizontal = 7,
-		HorizontalGravityMask = 7, CenterVertical = 16, Top = 48, Bottom = 80, FillVertical = 112,
-		VerticalGravityMask = 112, Center = 17, Fill = 119, RelativeLayoutDirection = 8388608,
-		Start = 8388611, End = 8388613, RelativeHorizontalGravityMask = 8388615
+		CenterHorizontal = 1, Left = 3, Right = 5, HorizontalGravityMask = 7, CenterVertical = 16,
+		Top = 48, Bottom = 80, VerticalGravityMask = 112, Center = 17, Start = 8388611,
+		RelativeHorizontalGravityMask = 8388615
 	}
 
 	public interface IViewParent
 	{
-		IViewParent Parent { get; }
 		bool IsLayoutRequested { get; }
 		void RequestLayout ();
 	}
@@ -125,10 +123,8 @@ namespace Android.Views
 		public Resources Resources { get { return _context.Resources; } }
 
 		public int Id { get; set; }
-		public Java.Lang.Object Tag { get; set; }
 		public IViewParent Parent { get; internal set; }
 		public ViewGroup.LayoutParams LayoutParameters { get; set; }
-		public float Alpha { get; set; } = 1f;
 
 		// Frame and measured size
 
@@ -185,11 +181,6 @@ namespace Android.Views
 			ScrollY = y;
 			OnScrollChanged (x, y, oldX, oldY);
 			Invalidate ();
-		}
-
-		public void ScrollBy (int x, int y)
-		{
-			ScrollTo (ScrollX + x, ScrollY + y);
 		}
 
 		protected virtual void OnScrollChanged (int l, int t, int oldl, int oldt)
@@ -263,8 +254,6 @@ namespace Android.Views
 			}
 		}
 
-		public bool IsPressed { get { return _pressed; } }
-
 		public bool IsShown {
 			get {
 				View v = this;
@@ -323,8 +312,6 @@ namespace Android.Views
 			}
 		}
 
-		public bool IsAttachedToWindow { get { return RootView.AttachedWindow != null && RootView.AttachedWindow.IsShowing; } }
-
 		public IBinder WindowToken {
 			get {
 				var window = RootView.AttachedWindow;
@@ -338,12 +325,6 @@ namespace Android.Views
 		{
 			var handler = Handler;
 			return handler != null && handler.Post (action);
-		}
-
-		public bool PostDelayed (Action action, long delayMillis)
-		{
-			var handler = Handler;
-			return handler != null && handler.PostDelayed (action, delayMillis);
 		}
 
 		public void GetLocationInWindow (int [] location)
@@ -372,16 +353,6 @@ namespace Android.Views
 				location [0] += window.ScreenLeft;
 				location [1] += window.ScreenTop;
 			}
-		}
-
-		public void GetHitRect (Rect outRect)
-		{
-			outRect.Set (Left, Top, Right, Bottom);
-		}
-
-		public void GetDrawingRect (Rect outRect)
-		{
-			outRect.Set (ScrollX, ScrollY, ScrollX + Width, ScrollY + Height);
 		}
 
 		// Measure and layout
@@ -432,11 +403,6 @@ namespace Android.Views
 				Parent.RequestLayout ();
 		}
 
-		public void ForceLayout ()
-		{
-			_layoutRequested = true;
-		}
-
 		public void Layout (int l, int t, int r, int b)
 		{
 			int oldWidth = Width, oldHeight = Height;
@@ -468,11 +434,6 @@ namespace Android.Views
 		public void SetWillNotDraw (bool willNotDraw)
 		{
 			_willNotDraw = willNotDraw;
-		}
-
-		public bool WillNotDraw ()
-		{
-			return _willNotDraw;
 		}
 
 		public void Invalidate ()
@@ -551,12 +512,6 @@ namespace Android.Views
 			return true;
 		}
 
-		public virtual void ClearFocus ()
-		{
-			if (_focused)
-				SetFocused (false);
-		}
-
 		internal void SetFocused (bool focused)
 		{
 			if (_focused == focused)
@@ -580,11 +535,6 @@ namespace Android.Views
 		public View FindViewById (int id)
 		{
 			return id == NoId ? null : FindViewTraversal (id);
-		}
-
-		public T FindViewById<T> (int id) where T : View
-		{
-			return FindViewById (id) as T;
 		}
 
 		internal virtual View FindViewTraversal (int id)
@@ -613,11 +563,6 @@ namespace Android.Views
 				return false;
 			handler (this, EventArgs.Empty);
 			return true;
-		}
-
-		public bool CallOnClick ()
-		{
-			return PerformClick ();
 		}
 
 		/// <summary>Touch listeners first (enabled views only; Handled, true unless set otherwise, ends it), then OnTouchEvent.</summary>
@@ -734,7 +679,5 @@ namespace Android.Views
 		}
 
 		public int ScaledTouchSlop { get { return (int)(8 * _density + 0.5f); } }
-		public static int TapTimeout { get { return 100; } }
-		public static int LongPressTimeout { get { return 500; } }
 	}
 }

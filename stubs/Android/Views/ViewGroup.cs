@@ -12,7 +12,6 @@ namespace Android.Views
 	{
 		public class LayoutParams : Java.Lang.Object
 		{
-			public const int FillParent = -1;
 			public const int MatchParent = -1;
 			public const int WrapContent = -2;
 
@@ -20,10 +19,6 @@ namespace Android.Views
 			{
 				Width = width;
 				Height = height;
-			}
-
-			public LayoutParams (LayoutParams source) : this (source.Width, source.Height)
-			{
 			}
 
 			public int Width { get; set; }
@@ -59,7 +54,6 @@ namespace Android.Views
 		public void AddView (View child) { AddView (child, -1); }
 		public void AddView (View child, int index) { AddView (child, index, child.LayoutParameters ?? GenerateDefaultLayoutParams ()); }
 		public void AddView (View child, LayoutParams @params) { AddView (child, -1, @params); }
-		public void AddView (View child, int width, int height) { AddView (child, -1, new LayoutParams (width, height)); }
 
 		public virtual void AddView (View child, int index, LayoutParams @params)
 		{
@@ -143,13 +137,6 @@ namespace Android.Views
 			var lp = child.LayoutParameters ?? GenerateDefaultLayoutParams ();
 			child.Measure (GetChildMeasureSpec (parentWidthMeasureSpec, PaddingLeft + PaddingRight, lp.Width),
 				GetChildMeasureSpec (parentHeightMeasureSpec, PaddingTop + PaddingBottom, lp.Height));
-		}
-
-		protected void MeasureChildren (int widthMeasureSpec, int heightMeasureSpec)
-		{
-			foreach (var child in _children.ToArray ())
-				if (child.Visibility != ViewStates.Gone)
-					MeasureChild (child, widthMeasureSpec, heightMeasureSpec);
 		}
 
 		// Drawing

@@ -11,23 +11,17 @@ namespace Android.Views
 {
 	public enum WindowFeatures
 	{
-		OptionsPanel = 0, NoTitle = 1, Progress = 2, LeftIcon = 3, RightIcon = 4, IndeterminateProgress = 5,
-		ContextMenu = 6, CustomTitle = 7, ActionBar = 8, ActionBarOverlay = 9, ActionModeOverlay = 10
+		NoTitle = 1
 	}
 
 	[Flags]
 	public enum WindowManagerFlags
 	{
-		AllowLockWhileScreenOn = 1, DimBehind = 2, BlurBehind = 4, NotFocusable = 8, NotTouchable = 16,
-		NotTouchModal = 32, KeepScreenOn = 128, LayoutInScreen = 256, LayoutNoLimits = 512,
-		Fullscreen = 1024, ForceNotFullscreen = 2048, Secure = 8192, ShowWhenLocked = 524288
 	}
 
 	[Flags]
 	public enum SoftInput
 	{
-		StateUnspecified = 0, StateUnchanged = 1, StateHidden = 2, StateAlwaysHidden = 3, StateVisible = 4,
-		StateAlwaysVisible = 5, AdjustUnspecified = 0, AdjustResize = 16, AdjustPan = 32, AdjustNothing = 48
 	}
 
 	public class WindowManagerLayoutParams : ViewGroup.LayoutParams
@@ -36,12 +30,6 @@ namespace Android.Views
 		{
 			Alpha = 1;
 			DimAmount = 1;
-		}
-
-		public WindowManagerLayoutParams (int w, int h) : this ()
-		{
-			Width = w;
-			Height = h;
 		}
 
 		public WindowManagerFlags Flags { get; set; }
@@ -94,7 +82,6 @@ namespace Android.Views
 			_decor.AttachedWindow = this;
 		}
 
-		public Context Context { get { return _context; } }
 		public View DecorView { get { return _decor; } }
 		internal FrameLayout Decor { get { return _decor; } }
 		internal IBinder Token { get { return _token; } }
@@ -116,21 +103,6 @@ namespace Android.Views
 			_decor.RequestLayout ();
 		}
 
-		public void SetGravity (GravityFlags gravity)
-		{
-			_attributes.Gravity = gravity;
-		}
-
-		public void AddFlags (WindowManagerFlags flags) { _attributes.Flags |= flags; }
-		public void ClearFlags (WindowManagerFlags flags) { _attributes.Flags &= ~flags; }
-		public void SetFlags (WindowManagerFlags flags, WindowManagerFlags mask) { _attributes.Flags = (_attributes.Flags & ~mask) | (flags & mask); }
-		public void SetSoftInputMode (SoftInput mode) { _attributes.SoftInputMode = mode; }
-
-		public void SetBackgroundDrawable (Drawable drawable)
-		{
-			_decor.Background = drawable;
-		}
-
 		public bool RequestFeature (WindowFeatures featureId)
 		{
 			if (ContentInstalled)
@@ -144,11 +116,6 @@ namespace Android.Views
 			return (_features & (1 << (int)feature)) != 0;
 		}
 
-		public View FindViewById (int id)
-		{
-			return _decor.FindViewById (id);
-		}
-
 		public void SetContentView (View view)
 		{
 			ContentInstalled = true;
@@ -157,48 +124,11 @@ namespace Android.Views
 		}
 	}
 
-	public enum SurfaceOrientation
-	{
-		Rotation0 = 0, Rotation90 = 1, Rotation180 = 2, Rotation270 = 3
-	}
-
-	public class Display : Java.Lang.Object
-	{
-		internal Display ()
-		{
-		}
-
-		public void GetMetrics (DisplayMetrics outMetrics)
-		{
-			outMetrics.SetTo (Android.Host.HostState.Resources.DisplayMetrics);
-		}
-
-		public void GetSize (Android.Graphics.Point outSize)
-		{
-			var m = Android.Host.HostState.Resources.DisplayMetrics;
-			outSize.Set (m.WidthPixels, m.HeightPixels);
-		}
-
-		public int Width { get { return Android.Host.HostState.Resources.DisplayMetrics.WidthPixels; } }
-		public int Height { get { return Android.Host.HostState.Resources.DisplayMetrics.HeightPixels; } }
-
-		public SurfaceOrientation Rotation {
-			get {
-				var m = Android.Host.HostState.Resources.DisplayMetrics;
-				return m.WidthPixels > m.HeightPixels ? SurfaceOrientation.Rotation90 : SurfaceOrientation.Rotation0;
-			}
-		}
-	}
-
 	public interface IWindowManager
 	{
-		Display DefaultDisplay { get; }
 	}
 
 	internal sealed class WindowManager : Java.Lang.Object, IWindowManager
 	{
-		readonly Display _display = new Display ();
-
-		public Display DefaultDisplay { get { return _display; } }
 	}
 }

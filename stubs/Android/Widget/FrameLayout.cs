@@ -133,18 +133,6 @@ namespace Android.Widget
 			base.ScrollTo (x, y);
 		}
 
-		public void SmoothScrollTo (int x, int y)
-		{
-			ScrollTo (x, y);
-		}
-
-		public bool FullScroll (FocusSearchDirection direction)
-		{
-			int old = ScrollY;
-			ScrollTo (ScrollX, direction == FocusSearchDirection.Down && ChildCount > 0 ? GetChildAt (0).Height : 0);
-			return ScrollY != old;
-		}
-
 		bool CanScroll {
 			get { return ChildCount > 0 && GetChildAt (0).Height > Height - PaddingTop - PaddingBottom; }
 		}

@@ -128,11 +128,6 @@ namespace Android.Widget
 			Invalidate ();
 		}
 
-		public void Append (string text)
-		{
-			Append (new Java.Lang.String (text ?? ""));
-		}
-
 		public void Append (Java.Lang.ICharSequence text)
 		{
 			var editable = _text as IEditable;
@@ -159,17 +154,12 @@ namespace Android.Widget
 				editable.SetFilters (_filters);
 		}
 
-		public IInputFilter [] GetFilters () { return _filters; }
-
 		// Change notification
 
 		public event EventHandler<TextChangedEventArgs> BeforeTextChanged;
 		public event EventHandler<TextChangedEventArgs> TextChanged;
 		public event EventHandler<AfterTextChangedEventArgs> AfterTextChanged;
 		public event EventHandler<EditorActionEventArgs> EditorAction;
-
-		public void AddTextChangedListener (ITextWatcher watcher) { _listeners.Add (watcher); }
-		public void RemoveTextChangedListener (ITextWatcher watcher) { _listeners.Remove (watcher); }
 
 		void SendBeforeTextChanged (Java.Lang.ICharSequence s, int start, int before, int after)
 		{
@@ -244,7 +234,6 @@ namespace Android.Widget
 
 		public int SelectionStart { get { return _selStart; } }
 		public int SelectionEnd { get { return _selEnd; } }
-		public bool HasSelection { get { return _selStart >= 0 && _selStart != _selEnd; } }
 
 		internal void SetSelectionInternal (int index)
 		{
@@ -322,14 +311,6 @@ namespace Android.Widget
 
 		public int CurrentTextColor { get { return _textColor.ToArgb (); } }
 
-		public void SetHintTextColor (Color color)
-		{
-			_hintColor = color;
-			Invalidate ();
-		}
-
-		public int CurrentHintTextColor { get { return _hintColor.ToArgb (); } }
-
 		public GravityFlags Gravity {
 			get { return _gravity; }
 			set {
@@ -348,11 +329,6 @@ namespace Android.Widget
 			Invalidate ();
 		}
 
-		public float ShadowRadius { get { return _paint.ShadowLayerRadius; } }
-		public float ShadowDx { get { return _paint.ShadowLayerDx; } }
-		public float ShadowDy { get { return _paint.ShadowLayerDy; } }
-		public int ShadowColor { get { return _paint.ShadowLayerColor; } }
-
 		public void SetAllCaps (bool allCaps)
 		{
 			_allCaps = allCaps;
@@ -360,21 +336,7 @@ namespace Android.Widget
 			Invalidate ();
 		}
 
-		public bool IsAllCaps { get { return _allCaps; } }
-
-		public void SetLineSpacing (float add, float mult)
-		{
-			_spacingAdd = add;
-			_spacingMult = mult;
-			RequestLayout ();
-		}
-
 		// Lines
-
-		public void SetSingleLine ()
-		{
-			SetSingleLine (true);
-		}
 
 		public void SetSingleLine (bool singleLine)
 		{
@@ -413,15 +375,6 @@ namespace Android.Widget
 			RequestLayout ();
 			Invalidate ();
 		}
-
-		public void SetMinLines (int minLines)
-		{
-			_minLines = minLines;
-			RequestLayout ();
-		}
-
-		public int MaxLines { get { return _maxLines; } }
-		public int MinLines { get { return _minLines; } }
 
 		public void SetHorizontallyScrolling (bool whether)
 		{
@@ -686,18 +639,6 @@ namespace Android.Widget
 			if (start < 0 || stop < 0 || start > Length () || stop > Length ())
 				throw new Java.Lang.IndexOutOfBoundsException ("setSpan (" + start + " ... " + stop + ") ends beyond length " + Length ());
 			SetSelectionInternal (start, stop);
-		}
-
-		public void SelectAll ()
-		{
-			SetSelectionInternal (0, Length ());
-		}
-
-		public void ExtendSelection (int index)
-		{
-			if (index < 0 || index > Length ())
-				throw new Java.Lang.IndexOutOfBoundsException ("setSpan (" + index + " ... " + index + ") ends beyond length " + Length ());
-			SetSelectionInternal (SelectionStart, index);
 		}
 	}
 }

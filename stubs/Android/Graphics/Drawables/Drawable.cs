@@ -19,13 +19,6 @@ namespace Android.Graphics.Drawables
 		public virtual int IntrinsicHeight { get { return -1; } }
 		public virtual int MinimumWidth { get { return System.Math.Max (0, IntrinsicWidth); } }
 		public virtual int MinimumHeight { get { return System.Math.Max (0, IntrinsicHeight); } }
-		public virtual int Alpha { get; set; } = 255;
-
-		public virtual bool GetPadding (Rect padding)
-		{
-			padding.Set (0, 0, 0, 0);
-			return false;
-		}
 
 		public abstract void Draw (Canvas canvas);
 	}
@@ -60,23 +53,13 @@ namespace Android.Graphics.Drawables
 
 		public float CornerRadius { get; private set; }
 
-		// Stand-in record of the fill and stroke (read by tests).
-		public Color? FillColor { get { return _fillColor; } }
-		public int StrokeWidth { get { return _strokeWidth; } }
-		public Color StrokeColor { get { return _strokeColor; } }
-
 		public void SetColor (int argb) { _fillColor = new Color (argb); }
-		public void SetColor (Color color) { _fillColor = color; }
 
 		public void SetStroke (int width, Color color)
 		{
 			_strokeWidth = width;
 			_strokeColor = color;
 		}
-
-		public void SetStroke (int width, int color) { SetStroke (width, new Color (color)); }
-
-		public void SetCornerRadius (float radius) { CornerRadius = radius; }
 
 		public override void Draw (Canvas canvas)
 		{

@@ -11,7 +11,6 @@ namespace Android.Text.Method
 		bool OnKeyDown (View view, IEditable text, Keycode keyCode, KeyEvent e);
 		bool OnKeyUp (View view, IEditable text, Keycode keyCode, KeyEvent e);
 		bool OnKeyOther (View view, IEditable text, KeyEvent e);
-		void ClearMetaKeyState (View view, IEditable content, MetaKeyStates states);
 	}
 
 	public class TextKeyListener : Java.Lang.Object, IKeyListener
@@ -106,10 +105,6 @@ namespace Android.Text.Method
 			text.Replace (a, b, accepted.ToString ());
 			return true;
 		}
-
-		public virtual void ClearMetaKeyState (View view, IEditable content, MetaKeyStates states)
-		{
-		}
 	}
 
 	public class DigitsKeyListener : TextKeyListener
@@ -127,11 +122,6 @@ namespace Android.Text.Method
 		{
 			var type = InputTypes.ClassNumber | (sign ? InputTypes.NumberFlagSigned : 0) | (@decimal ? InputTypes.NumberFlagDecimal : 0);
 			return new DigitsKeyListener ("0123456789" + (sign ? "-+" : "") + (@decimal ? "." : ""), type);
-		}
-
-		public static DigitsKeyListener GetInstance (string accepted)
-		{
-			return new DigitsKeyListener (accepted, InputTypes.ClassText);
 		}
 
 		public override InputTypes InputType { get { return _inputType; } }
