@@ -8,6 +8,7 @@ using Android.Widget;
 
 using XLib;
 using XLib.Extras.Ads;
+using XLib.Native.Views;
 using XLib.Views;
 using XLibAndroid.Extras.InAppBilling;
 using XLibAndroid.Native;
@@ -33,7 +34,7 @@ namespace XLibExample
 			var text = new XTextView ("Hello from XLib");
 			var edit = new XTextEditView ("Edit", "Type here");
 			var button = new XButtonView ("Show a message");
-			button.Click += (s, e) => new XMessageBox ().Show ("Button tapped", "XLib");
+			button.Click += (s, e) => new XMessageBox ().Show ("Button tapped", "XLib", XMessageBoxButtons.Ok);
 
 			var mainView = new XLinearLayoutView ("MainView") { Orientation = XOrientation.Vertical };
 			mainView.Add (text);
