@@ -302,7 +302,7 @@ namespace XLibAndroid.Native.Views
 			// Spacer
 			if (_xMessageBox.Buttons == XMessageBoxButtons.None)
 			{
-				// With CustomOnly, a leading spacer pushes the custom buttons to the right, and
+				// With None, a leading spacer pushes the custom buttons to the right, and
 				// every custom index shifts up by one.
 				buttons.Add (null);
 				buttons.AddRange (_xMessageBox.CustomButtons);
@@ -314,7 +314,7 @@ namespace XLibAndroid.Native.Views
 				buttons.Add (null);
 
 				// Built-in buttons follow the custom buttons and one spacer. With 2 custom
-				// buttons, OKCancel puts Cancel at 3 and OK at 4. These indices overwrite the
+				// buttons, OkCancel puts Cancel at 3 and OK at 4. These indices overwrite the
 				// message box's accept and cancel indices.
 				var builtInButtonIndex = buttons.Count;
 
