@@ -65,13 +65,6 @@ namespace XLib.Tests.Ads
             return banner.Request.GetNetworkExtrasBundle (Java.Lang.Class.FromType (typeof (Google.Ads.Mediation.Admob.AdMobAdapter)));
         }
 
-        static XView Find (XView root, Func<XView, bool> match)
-        {
-            if (match (root))
-                return root;
-            return root.ChildViews.SafeCopy ().Select (child => Find (child, match)).FirstOrDefault (found => found != null);
-        }
-
         [Fact]
         public void RegisteredAdsViewIsAndroidElseStubWithoutService ()
         {
@@ -271,7 +264,7 @@ namespace XLib.Tests.Ads
                 consent.RejectButtonClicked += () => clicked += "reject,";
                 consent.PayButtonClicked += () => clicked += "pay,";
                 consent.CloseButtonClicked += () => clicked += "close,";
-                Func<string, XView> named = name => Find (consent, v => v.Name == name);
+                Func<string, XView> named = name => AndroidApp.Find (consent, v => v.Name == name);
                 var agree = named ("btnLayoutYES");
                 var reject = named ("btnLayoutNO");
                 foreach (var name in new[] { "btnLayoutYES", "btnLayoutNO", "btnLayoutPAY", "CloseButton" })
@@ -280,13 +273,13 @@ namespace XLib.Tests.Ads
 
                 var date = new DateTime (2024, 3, 5);
                 consent.SetUserSelectionInfo (AdsConsent.ConfirmedAgreed, date);
-                var selection = Find (consent, v => v is XTextView && v.Text != null && v.Text.StartsWith ("You selected"));
+                var selection = AndroidApp.Find (consent, v => v is XTextView && v.Text != null && v.Text.StartsWith ("You selected"));
                 Assert.Equal ("You selected 'Yes, I agree' on " + date.ToLongDateString (), selection.Text);
                 Assert.Equal (ViewStates.Visible, AndroidApp.Native (selection).Visibility);
                 consent.SetUserSelectionInfo (AdsConsent.NotRequired, date);
                 Assert.Equal (ViewStates.Invisible, AndroidApp.Native (selection).Visibility);
 
-                var link = Find (consent, v => v.Text == "Learn more by reading our Privacy Policy.");
+                var link = AndroidApp.Find (consent, v => v.Text == "Learn more by reading our Privacy Policy.");
                 Assert.Equal (ViewStates.Invisible, AndroidApp.Native (link).Visibility);
                 consent.PrivacyPolicyUrl = "https://example.com/privacy";
                 app.Host.RunLooper ();

@@ -73,10 +73,16 @@ namespace AndroidBackendTests
 		/// <summary>The view of that name in the tree under a view.</summary>
 		public static XView Find (XView root, string name)
 		{
-			if (root.Name == name)
+			return Find (root, v => v.Name == name);
+		}
+
+		/// <summary>The first view in the tree under a view that matches.</summary>
+		public static XView Find (XView root, Func<XView, bool> match)
+		{
+			if (match (root))
 				return root;
 			for (int i = 0; i < root.ChildViewCount; i++) {
-				var found = Find (root.ChildViewAt (i), name);
+				var found = Find (root.ChildViewAt (i), match);
 				if (found != null)
 					return found;
 			}

@@ -38,21 +38,7 @@ namespace XLibAndroid.Controls
 		protected override void OnMeasure (int widthMeasureSpec, int heightMeasureSpec)
 		{
 			Point bounds = GetControlBounds ();
-			SetMeasuredDimension (Resolve (bounds.X, widthMeasureSpec), Resolve (bounds.Y, heightMeasureSpec));
-		}
-
-		static int Resolve (int size, int measureSpec)
-		{
-			int specSize = MeasureSpec.GetSize (measureSpec);
-			switch (MeasureSpec.GetMode (measureSpec))
-			{
-				case MeasureSpecMode.Exactly:
-					return specSize;
-				case MeasureSpecMode.AtMost:
-					return Math.Min (size, specSize);
-				default:
-					return size;
-			}
+			SetMeasuredDimension (ResolveSize (bounds.X, widthMeasureSpec), ResolveSize (bounds.Y, heightMeasureSpec));
 		}
 
 		protected override void OnLayout (bool changed, int l, int t, int r, int b)

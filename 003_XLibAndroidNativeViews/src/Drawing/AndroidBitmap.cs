@@ -24,11 +24,6 @@ namespace XLibAndroid.Drawing
 			_bitmap = bitmap;
 		}
 
-		public Bitmap Bitmap
-		{
-			get { return _bitmap; }
-		}
-
 		public override object NativeObject
 		{
 			get { return _bitmap; }
