@@ -90,6 +90,15 @@ namespace XLib.Tests
         }
 
         [Fact]
+        public void SerializableDictionaryReadsAnEmptyElementHoldingWhitespace ()
+        {
+            var serializer = new XmlSerializer (typeof (XSerializableDictionary<string, int>));
+            var reader = System.Xml.XmlReader.Create (new StringReader ("<dictionary>\n  </dictionary>"));
+
+            Assert.Empty ((XSerializableDictionary<string, int>)serializer.Deserialize (reader));
+        }
+
+        [Fact]
         public void IsoDateTimeRoundTripAndBadString ()
         {
             var platform = ConsolePlatform.Init ();

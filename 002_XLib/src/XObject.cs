@@ -731,9 +731,10 @@ namespace XLib
         }
 
         /// <summary>
-        /// 0x3fffffff + 5 = 1 073 741 828 in each dimension, so IsUnconstrained is true for both.
+        /// int.MaxValue / 4 * 3 = 1 610 612 733 in each dimension, far enough above the
+        /// IsUnconstrained limit that it stays unconstrained after margins and padding are taken off.
         /// </summary>
-        public static readonly System.Drawing.Size UnconstrainedSize = new System.Drawing.Size(0x3fffffff + 5, 0x3fffffff + 5);
+        public static readonly System.Drawing.Size UnconstrainedSize = new System.Drawing.Size(int.MaxValue / 4 * 3, int.MaxValue / 4 * 3);
 
         #endregion
     }

@@ -23,6 +23,7 @@ namespace XLib
             reader.Read ();
             if (wasEmpty)
                 return;
+            reader.MoveToContent ();
 
             while (reader.NodeType != XmlNodeType.EndElement) {
                 reader.ReadStartElement ("item");

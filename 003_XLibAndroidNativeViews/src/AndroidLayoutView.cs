@@ -265,7 +265,10 @@ namespace XLibAndroid.Native.Views
 			{
 				if (_scrollView.ScrollY != _scrollTo)
 					InternalScrollTo(0, _scrollTo);
-				_scrollTo = -1;
+				// Before layout the ScrollView has no height and clamps the scroll to 0, so the
+				// scroll stays pending for OnLayoutEnd.
+				if (_scrollView.ScrollY == _scrollTo || _scrollView.Height > 0)
+					_scrollTo = -1;
 			}
 		}
 

@@ -272,7 +272,7 @@ namespace XLibAndroid.Native.Views
 
 		/// <summary>
 		/// Builds a two-row table: row 0 holds the dialog view (or the message text), row 1 holds a
-		/// button bar. Each cell index in the bar is also the index that is reported.
+		/// button bar. Each button reports its cell index less the leading spacer, if any.
 		/// </summary>
 		private void ShowDialogViewWithCustomButtons ()
 		{
@@ -299,12 +299,14 @@ namespace XLibAndroid.Native.Views
 			}
 
 			var buttons = new System.Collections.Generic.List<string> ();
+			int indexOffset = 0;
 			// Spacer
 			if (_xMessageBox.Buttons == XMessageBoxButtons.None)
 			{
-				// With None, a leading spacer pushes the custom buttons to the right, and
-				// every custom index shifts up by one.
+				// With None, a leading spacer pushes the custom buttons to the right; the
+				// reported index leaves it out.
 				buttons.Add (null);
+				indexOffset = 1;
 				buttons.AddRange (_xMessageBox.CustomButtons);
 			} 
 			else
@@ -333,11 +335,9 @@ namespace XLibAndroid.Native.Views
 				else if (_xMessageBox.Buttons == XMessageBoxButtons.YesNo)
 				{
 					buttons.Add ("Yes");
-					// Yes takes the cancel index and No the accept index, the reverse of what the
-					// names suggest.
-					_xMessageBox.CustomCancelButtonIndex = builtInButtonIndex++;
-					buttons.Add ("No");
 					_xMessageBox.CustomAcceptButtonIndex = builtInButtonIndex++;
+					buttons.Add ("No");
+					_xMessageBox.CustomCancelButtonIndex = builtInButtonIndex++;
 				}
 			}
 
@@ -360,7 +360,7 @@ namespace XLibAndroid.Native.Views
 					XButtonView btn = new XButtonView ();
 					// The button's own index is stored in Tag and read back in Click, so each
 					// handler does not depend on a captured loop variable.
-					btn.SetProperty ("Tag", i);
+					btn.SetProperty ("Tag", i - indexOffset);
 					btn.Text = button;
 
 					btn.Click += (s, e) =>

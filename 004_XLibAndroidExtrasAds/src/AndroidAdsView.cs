@@ -134,6 +134,11 @@ namespace XLibAndroid.Extras.Ads
 				builder.SetGender(AdRequest.GenderFemale);
 			}
 
+			foreach (string testDeviceId in _xAdsView.TestDeviceIds)
+			{
+				builder.AddTestDevice(testDeviceId);
+			}
+
 			bool personalisedAds;
 			// Outside the EEA, personalised ads are the default unless consent is explicitly false
 			// (null counts as given); inside the EEA, only an explicit true allows them.

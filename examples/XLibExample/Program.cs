@@ -27,6 +27,8 @@ namespace XLibExample
 			base.OnCreate (savedInstanceState);
 
 			XPlatform.Init (new AndroidPlatform (this), new AndroidNativeViews (this));
+			// The names come first: views built next read the app's settings under them.
+			XPlatform.Application = new XApplication { AppShortName = "XLibExample", CompanyName = "Example" };
 			AndroidAdsView.RegisterViewType ();
 			AndroidFirebaseAnalytics.OnCreate (this);
 			AndroidInAppBilling.OnCreate (this);
@@ -41,11 +43,12 @@ namespace XLibExample
 			mainView.Add (edit);
 			mainView.Add (button);
 
-			XPlatform.Application = new XApplication {
-				AppShortName = "XLibExample",
-				CompanyName = "Example",
-				AppView = new XAdsAppView { MainView = mainView },
-			};
+			var appView = new XAdsAppView { MainView = mainView };
+			XPlatform.Application.AppView = appView;
+
+			// ShowAds starts true, so the app starts the ads itself (AdMob's sample banner unit).
+			appView.AdsView.AdUnitId = "ca-app-pub-3940256099942544/6300978111";
+			appView.AdsView.InitAds ();
 		}
 
 		protected override void OnResume ()

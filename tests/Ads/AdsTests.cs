@@ -35,7 +35,7 @@ namespace XLib.Tests.Ads
 
         // The shared app start (tests/Android) on a 480x800 phone at density 1.5: 533 dp high, so
         // a smart banner is 50 dp = 75 px high and the screen's 480 px wide.
-        static AndroidApp Start (Func<XView> makeAppView, bool registerAds = true, int width = 480, int height = 800)
+        static AndroidApp Start (Func<XView> makeAppView, bool registerAds = true, int width = 480, int height = 800, bool network = false)
         {
             AndroidHost.ClearSharedPreferences ();
             return new AndroidApp (() => {
@@ -43,7 +43,7 @@ namespace XLib.Tests.Ads
                 if (registerAds)
                     AndroidAdsView.RegisterViewType ();
                 return makeAppView ();
-            }, width, height);
+            }, width, height, network: network);
         }
 
         static XLinearLayoutView Column (params XView[] views)
@@ -140,6 +140,20 @@ namespace XLib.Tests.Ads
         }
 
         [Fact]
+        public void TestDeviceIdsReachTheRequestAsTheAdsApiHashesThem ()
+        {
+            XAdsView hashed = null, raw = null;
+            using (var app = Start (() => Column (hashed = new XAdsView { AdUnitId = "unit-h" }, raw = new XAdsView { AdUnitId = "unit-r" }))) {
+                hashed.TestDeviceIds.Add (Convert.ToHexString (System.Security.Cryptography.MD5.HashData (Encoding.UTF8.GetBytes (app.Host.AndroidId))));
+                raw.TestDeviceIds.Add (app.Host.AndroidId);
+                hashed.InitAds ();
+                raw.InitAds ();
+                Assert.True (Banner (hashed).Request.IsTestDevice (app.Activity));
+                Assert.False (Banner (raw).Request.IsTestDevice (app.Activity));
+            }
+        }
+
+        [Fact]
         public void LoadedAdLaysOutAtBannerSizeAndVisibilityPausesAndResumes ()
         {
             XAdsView ads = null;
@@ -193,9 +207,16 @@ namespace XLib.Tests.Ads
                     Assert.True (SpinWait.SpinUntil (() => ThreadPool.PendingWorkItemCount == 0 && ThreadPool.CompletedWorkItemCount > completed, 10000));
                     Assert.Null (offline.IsInEEA);
                     Assert.Equal (0, requests);
+                }
 
-                    app.Host.SetNetwork (true);
-                    var asking = new XAdsView ();
+                // Online, with the view built in OnCreate and asking before the app view is shown:
+                // the answer is stored in the app's own settings.
+                XAdsView asking = null;
+                using (var app = Start (() => {
+                    asking = new XAdsView ();
+                    Assert.True (SpinWait.SpinUntil (() => requests == 1, 10000));
+                    return asking;
+                }, network: true)) {
                     Assert.True (SpinWait.SpinUntil (() => asking.IsInEEA != null, 10000));
                     Assert.True (asking.IsInEEA);
                     Assert.Equal (1, XPlatform.AppSettings ().GetInt ("IsInEEA", -1));

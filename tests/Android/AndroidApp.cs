@@ -27,9 +27,8 @@ namespace AndroidBackendTests
 		{
 			base.OnCreate (savedInstanceState);
 			XPlatform.Init (new AndroidPlatform (this), new AndroidNativeViews (this));
-			XPlatform.Application = new XApplication {
-				AppShortName = "TestApp", CompanyName = "TestCo", AppView = MakeAppView ()
-			};
+			XPlatform.Application = new XApplication { AppShortName = "TestApp", CompanyName = "TestCo" };
+			XPlatform.Application.AppView = MakeAppView ();
 		}
 	}
 

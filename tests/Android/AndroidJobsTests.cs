@@ -114,6 +114,25 @@ namespace AndroidBackendTests
 			}
 		}
 
+		// 10. A scaled cell's font, the table's size times its scale, is the largest that fits its column
+		[Fact]
+		public void AutoSizeTableFitsAScaledCellAtItsScale ()
+		{
+			XAutoSizeTextTable table = null;
+			using (var app = new AndroidApp (() => {
+				table = new XAutoSizeTextTable ("Table") { MaxFontSize = 200 };
+				table.SetTableSize (1, 2);
+				table.SetCellText (0, 0, "a");
+				table.SetCellText (0, 1, "a long scaled text");
+				table.SetCellFontScale (0, 1, 0.5f);
+				return table;
+			})) {
+				var scaled = table.GetCellTextView (0, 1);
+				Assert.Equal (table.GetCellTextView (0, 0).FontSize / 2, scaled.FontSize, 3);
+				AssertLargestThatFits (scaled, scaled.Font, new Rectangle (0, 0, table.ContentRect.Width / 2, table.ContentRect.Height));
+			}
+		}
+
 		static void AssertLargestThatFits (XView view, XFont font, Rectangle space)
 		{
 			Size fits = XPlatform.MeasureText (font, view.Text, int.MaxValue / 4 * 3, false);
@@ -216,6 +235,25 @@ namespace AndroidBackendTests
 				Assert.Null (app.Host.ShownDialog);
 				Assert.Equal (new[] { "custom 1", "custom 3", "ok" }, log);   // the accept button also raises OkClicked
 
+				// 5. With Buttons None a leading spacer comes first, yet "Small" reports index 0; with
+				// YesNo after the custom buttons, Yes accepts.
+				log.Clear ();
+				Func<string, XView> button = text => AndroidApp.Find (((XViewHostControl)app.Host.DialogView).XView, v => v is XButtonView && v.Text == text);
+				var sizes = Box (XMessageBoxButtons.None);
+				sizes.CustomButtons = new[] { "Small", "Large" };
+				sizes.Show ();
+				app.Host.LayoutDialog ();
+				app.Host.TapView (AndroidApp.Native (button ("Small")));
+				var really = Box (XMessageBoxButtons.YesNo);
+				really.DialogView = new XTextView ("Really?");
+				really.CustomButtons = new[] { "Maybe" };
+				really.Show ();
+				app.Host.LayoutDialog ();
+				app.Host.TapView (AndroidApp.Native (button ("Yes")));
+				app.Host.RunLooper ();
+				Assert.Null (app.Host.ShownDialog);
+				Assert.Equal (new[] { "custom 0", "custom 2", "ok" }, log);
+
 				XPlatform.NotificationMessage ("Saved");
 				Assert.Equal ("Saved", app.Host.LastToast);
 				Assert.Empty (app.Errors);
@@ -303,6 +341,29 @@ namespace AndroidBackendTests
 			}
 		}
 
+		// 14. A scroll position restored in OnCreate, before the first layout, is applied after it
+		[Fact]
+		public void ScrollPositionRestoredBeforeLayoutIsApplied ()
+		{
+			AndroidHost.ClearSharedPreferences ();
+			int saved;
+			using (var app = new AndroidApp (StateView)) {
+				var scroll = (XLinearLayoutView)AndroidApp.Find (app.AppView, "Scroll");
+				app.Host.Drag (30, 700, 30, 300);
+				saved = scroll.VerticalScrollPosition;
+				Assert.True (saved > 0);
+				app.AppView.SaveInstanceState (XPlatform.AppSettings (), "State");
+			}
+			using (var app = new AndroidApp (() => {
+				var root = StateView ();
+				root.RestoreInstanceState (XPlatform.AppSettings (), "State");
+				return root;
+			})) {
+				app.Host.RunLooper ();
+				Assert.Equal (saved, ((XLinearLayoutView)AndroidApp.Find (app.AppView, "Scroll")).VerticalScrollPosition);
+			}
+		}
+
 		class DragView : XCustomView
 		{
 			public readonly List<XViewUIEventArgs> Drags = new List<XViewUIEventArgs> ();
@@ -386,6 +447,16 @@ namespace AndroidBackendTests
 				Assert.Equal (XUserInterfaceIdiom.Tablet, XPlatform.NativeViews.UserInterfaceIdiom);
 				Assert.Equal (2f, XPlatform.NativeViews.DevicePixelScaling);
 				Assert.Equal (320f, XPlatform.NativeViews.XDpi);
+			}
+		}
+
+		// 16. Open with the default app: only a uri that an app on the device handles
+		[Fact]
+		public void OpenWithDefaultAppIsSupportedOnlyWhereAnAppResolves ()
+		{
+			using (var app = new AndroidApp (() => new XTextView ("Phone"))) {
+				Assert.False (XPlatform.Native.SupportsOpenWithDefaultApp ("nosuchscheme:thing"));
+				Assert.True (XPlatform.Native.SupportsOpenWithDefaultApp ("mailto:someone@example.com"));
 			}
 		}
 	}

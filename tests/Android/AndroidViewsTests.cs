@@ -329,5 +329,23 @@ namespace AndroidBackendTests
 				Assert.Equal (0, custom.Value);
 			}
 		}
+
+		// 8. An XNumericUpDown that does not fill its parent's width keeps buttons that can be tapped
+		[Fact]
+		public void NumericUpDownWithoutWidthFillParentKeepsItsButtons ()
+		{
+			XNumericUpDown num = null;
+			using (var app = new AndroidApp (() => {
+				var root = new XLinearLayoutView ("Root");
+				num = (XNumericUpDown)root.Add (new XNumericUpDown ("Num"));
+				return root;
+			}, 720, 1280)) {
+				XView plus = Find (num, "NumPlus");
+				Rectangle at = AndroidApp.ScreenRect (plus);
+				Assert.True (at.Width > 0 && at.Height > 0 && at.Right <= 720, at.ToString ());
+				app.Tap (plus);
+				Assert.Equal (1, num.Value);
+			}
+		}
 	}
 }

@@ -75,18 +75,16 @@ namespace XLib.Views
 
                 var orgText = v.Text;
                 var fontScale = v.FloatProperty ("FontScale", 1);
-                // Account for scaling
-                var useWidth = (int)(columnWidth / fontScale);
-                var useHeight = (int)(cellHeight / fontScale);
+                // Account for scaling: the cell's font is the base size times its scale
                 var s = XFont.FontSizeToFit (
                            orgText,
-                           useWidth,
-                           useHeight,
+                           columnWidth,
+                           cellHeight,
                            v.Font,
                            minFontSize,
                            _maxFontSize,
                            false,
-                           false) * fontScale;
+                           false) / fontScale;
                 // Keeps the smallest fitting size across cells, so the tightest cell decides the
                 // font for the whole table.
                 if (s < maxFontSize) {

@@ -156,7 +156,8 @@ namespace XLibAndroid.Native
 
 		public override bool SupportsOpenWithDefaultApp (string uri)
 		{
-			return !string.IsNullOrEmpty (uri);
+			return !string.IsNullOrEmpty (uri)
+				&& new Intent (Intent.ActionView, Android.Net.Uri.Parse (uri)).ResolveActivity (_activity.PackageManager) != null;
 		}
 
 		public override void OpenWithDefaultApp (string uri)
