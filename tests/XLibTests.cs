@@ -4,6 +4,8 @@ using System.ComponentModel;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Reflection.Emit;
 using System.Xml.Serialization;
 
 using Gartario;
@@ -33,6 +35,52 @@ namespace XLib.Tests
             Assert.Equal (3, model.Count);
             Assert.Equal (new[] { "Count" }, changed);
             Assert.Equal (3, model["Count"]);
+        }
+
+        class UIModel : Model
+        {
+            protected override bool NotifyPropertyChangesOnUIThread { get { return true; } }
+        }
+
+        [Fact]
+        public void UIThreadNotificationsRunInlineWithoutAUIContext ()
+        {
+            var model = new UIModel ();
+            var changed = new List<string> ();
+            model.PropertyChanged += (s, e) => changed.Add (e.PropertyName);
+
+            // A thread with no SynchronizationContext, in a console app that has none either.
+            var thread = new System.Threading.Thread (() => {
+                ConsolePlatform.Init ();
+                model.Count = 3;
+            });
+            thread.Start ();
+            thread.Join ();
+
+            Assert.Equal (new[] { "Count" }, changed);
+        }
+
+        [Fact]
+        public void DevicePauseAndIdiomChangeReachSubscribers ()
+        {
+            int pauses = 0, idiomChanges = 0;
+            XVoidMethod pause = () => pauses++, idiom = () => idiomChanges++;
+            XPlatform.DevicePause += pause;
+            XPlatform.UserInterfaceIdiomChanged += idiom;
+            try {
+                XPlatform.NotifyDevicePause ();
+                XPlatform.UserInterfaceIdiom = XUserInterfaceIdiom.Phone;
+                idiomChanges = 0;
+                XPlatform.UserInterfaceIdiom = XUserInterfaceIdiom.Tablet;
+                XPlatform.UserInterfaceIdiom = XUserInterfaceIdiom.Tablet;
+            }
+            finally {
+                XPlatform.DevicePause -= pause;
+                XPlatform.UserInterfaceIdiomChanged -= idiom;
+            }
+
+            Assert.Equal (1, pauses);
+            Assert.Equal (1, idiomChanges);
         }
 
         [Fact]
@@ -112,6 +160,23 @@ namespace XLib.Tests
             Assert.Equal (DateTimeKind.Utc, read.Kind);
             Assert.Equal (DateTime.MinValue, XUtils.FromIsoDateTime ("2024-1x-01"));
             Assert.Contains (platform.Logged, x => x.Level == XLogLevel.Error && x.Message.Contains ("2024-1x-01"));
+            // A day its month lacks, year zero and hour 25 are bad strings too.
+            foreach (var bad in new[] { "2021-02-30", "0000-01-01", "2021-01-01T25:00:00" }) {
+                Assert.Equal (DateTime.MinValue, XUtils.FromIsoDateTime (bad));
+                Assert.Contains (platform.Logged, x => x.Level == XLogLevel.Error && x.Message.Contains (bad));
+            }
+        }
+
+        [Fact]
+        public void AssemblyAppVersionReadsShortAndMissingFileVersions ()
+        {
+            ConsolePlatform.Init ();
+            var none = AssemblyBuilder.DefineDynamicAssembly (new AssemblyName ("NoFileVersion"), AssemblyBuilderAccess.Run);
+            var shortVersion = AssemblyBuilder.DefineDynamicAssembly (new AssemblyName ("ShortFileVersion"), AssemblyBuilderAccess.Run,
+                new[] { new CustomAttributeBuilder (typeof (AssemblyFileVersionAttribute).GetConstructor (new[] { typeof (string) }), new object[] { "2" }) });
+
+            Assert.Equal ("", XUtils.GetAssemblyAppVersion (none));
+            Assert.Equal ("2.0", XUtils.GetAssemblyAppVersion (shortVersion));
         }
 
         [Fact]
@@ -163,14 +228,21 @@ namespace XLib.Tests
             ConsolePlatform.Init ();
             var folder = Path.Combine (Path.GetTempPath (), "xlib-tests-" + Guid.NewGuid ().ToString ("N"));
             var path = Path.Combine (folder, "sub", "lines.txt");
+            var current = Directory.GetCurrentDirectory ();
             try {
                 XFile.WriteAllText (path, "first\nsecond\n");
                 XFile.WriteAllText (path, "third", append: true);
 
                 Assert.Equal (new[] { "first", "second", "third" }, XFile.ReadAllTextLines (path));
                 Assert.Null (XFile.ReadAllTextLines (Path.Combine (folder, "missing.txt")));
+
+                // A bare file name is written in the current folder.
+                Directory.SetCurrentDirectory (folder);
+                XFile.WriteAllText ("bare.txt", "here");
+                Assert.Equal (new[] { "here" }, XFile.ReadAllTextLines (Path.Combine (folder, "bare.txt")));
             }
             finally {
+                Directory.SetCurrentDirectory (current);
                 Directory.Delete (folder, true);
             }
         }

@@ -242,8 +242,8 @@ namespace XLib
         protected virtual void OnPropertyChanged(string propertyName)
         {
             // The value is already stored when the notification is posted, so a posted handler may
-            // read a newer value than the one that caused it.
-            if (NotifyPropertyChangesOnUIThread && !OnUIThread)
+            // read a newer value than the one that caused it. Without a UI context it runs inline.
+            if (NotifyPropertyChangesOnUIThread && !OnUIThread && _uiSynchronizationContext != null)
             {
                 PostToUIThread(() =>
                 {

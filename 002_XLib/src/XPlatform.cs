@@ -62,10 +62,10 @@ namespace XLib
 
         public static bool IsConsoleApp { get; private set; }
 
-        static XVoidMethod DevicePause;
+        public static event XVoidMethod DevicePause;
         public static event XVoidMethod DeviceResume;
         public static event XVoidMethod DeviceDestroy;
-        static XVoidMethod UserInterfaceIdiomChanged;
+        public static event XVoidMethod UserInterfaceIdiomChanged;
 
         /// <summary>
         /// Exceptions from handlers are logged rather than rethrown so a failing subscriber cannot

@@ -91,9 +91,8 @@ namespace XLib
                 XLog.Error ("Invalid date/time string: '{0}'", datetime);
                 return DateTime.MinValue;
             }
-            // The day is checked only against 31, so "2021-02-30" passes here and the DateTime
-            // constructor throws.
-            if (Y < 0 || Y > 9999 || M < 1 || M > 12 || D < 1 || D > 31) {
+            // The day is checked against its month, so "2021-02-30" is refused like other bad input.
+            if (Y < 1 || Y > 9999 || M < 1 || M > 12 || D < 1 || D > DateTime.DaysInMonth (Y, M)) {
                 XLog.Error ("Invalid date/time string: '{0}'", datetime);
                 return DateTime.MinValue;
             }
@@ -103,7 +102,8 @@ namespace XLib
                 if (datetime.Length < 19
                     || !int.TryParse (datetime.Substring (11, 2), out h)
                     || !int.TryParse (datetime.Substring (14, 2), out m)
-                    || !int.TryParse (datetime.Substring (17, 2), out s)) {
+                    || !int.TryParse (datetime.Substring (17, 2), out s)
+                    || h < 0 || h > 23 || m < 0 || m > 59 || s < 0 || s > 59) {
                     XLog.Error ("Invalid date/time string: '{0}'", datetime);
                     return DateTime.MinValue;
                 }
@@ -473,7 +473,11 @@ namespace XLib
                 return "";
             }
             var fileVersion = asm.GetCustomAttribute<AssemblyFileVersionAttribute> ();
-            var ver = fileVersion.Version.Split ('.');
+            if (fileVersion == null) {
+                return "";
+            }
+            // Missing parts count as 0, so "2" reads as 2.0.
+            var ver = (fileVersion.Version + ".0.0").Split ('.');
             string appVersion = ver[0] + "." + ver[1];
             if (ver[2] != "0") {
                 appVersion = appVersion + "." + ver[2];

@@ -18,10 +18,9 @@ namespace XLibAndroid.Native.Views
 		private bool _raisedButtonClickedEvent;
 
 		/// <summary>
-		/// Static, so it is shared by every instance: the constructor clears it, and Close
-		/// dismisses whichever dialog was shown last.
+		/// This box's own dialog, so Close dismisses only the dialog that this box showed.
 		/// </summary>
-		private static Dialog _dialog;
+		private Dialog _dialog;
 
 		public AndroidMessageBox (Context context, XMessageBox xMessageBox)
 		{

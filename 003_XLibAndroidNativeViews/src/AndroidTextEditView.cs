@@ -49,6 +49,7 @@ namespace XLibAndroid.Native.Views
 			OnXViewMaxTextLengthChanged();
 			OnXViewCaretPositionChanged();
 			OnXViewSelectionLengthChanged();
+			OnXViewEmptyTextMessageChanged();
 		}
 
 		public int TextLength

@@ -19,6 +19,9 @@ namespace XLibAndroidFirebase
 
 		public static void OnCreate(Activity activity, bool enableAnalyticsInDebugBuilds = false)
 		{
+			// Debug builds stay without analytics and crash reporting unless asked for.
+			if (XLib.XPlatform.IsDebugBuild && !enableAnalyticsInDebugBuilds)
+				return;
 			try
 			{
 				XLib.Extras.Analytics.XAnalytics.NativeAnalytics = new XLibAndroidFirebase.AndroidFirebaseAnalytics(activity);

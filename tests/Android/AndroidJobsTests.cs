@@ -39,13 +39,16 @@ namespace AndroidBackendTests
 		[Fact]
 		public void CustomDrawnViewsDrawThroughTheCanvas ()
 		{
-			XCustomButton button = null;
+			XCustomButton button = null, side = null;
+			Rectangle sideImage = Rectangle.Empty;
 			XBitmapView picture = null;
 			XBitmap bitmap = null;
 			int clicks = 0;
 			using (var app = new AndroidApp (() => {
 				var root = new XLinearLayoutView ("Root");
 				button = (XCustomButton)root.Add (new XCustomButton ("Draw me") { ImageDrawMethod = XIconDrawMethods.DrawIconStart, ImageSize = new Size (20, 20) });
+				side = (XCustomButton)root.Add (new XCustomButton ("Side") { ImageAlignment = XContentAlignment.MiddleLeft, ImageSize = new Size (20, 20),
+					ImageDrawMethod = (v, g, r) => sideImage = r, WidthFillParent = true });
 				var bar = (XCustomButtonBar)root.Add (new XCustomButtonBar { WidthFillParent = true });
 				bar.AddButton ("Left");
 				bar.AddButton ("Right");
@@ -62,6 +65,9 @@ namespace AndroidBackendTests
 				var gradient = (LinearGradient)ops.First (o => o.Paint != null && o.Paint.Shader is LinearGradient && Inside (at, o.AbsoluteRect)).Paint.Shader;
 				Assert.True (gradient.Y1 > gradient.Y0);   // 90 degrees: top to bottom
 				Assert.Contains (ops, o => o.Kind == CanvasOperationKind.Path && o.Paint.Color.ToArgb () == button.TextDrawColor.ToArgb () && Inside (at, o.AbsoluteRect));
+				// An image left of the text: image, padding gap and text are centred as one block.
+				int block = 20 + side.DevicePadding.Horizontal + XPlatform.MeasureText (side.Font, "Side", side.ContentRect.Width).Width;
+				Assert.Equal (side.ContentRect.X + (side.ContentRect.Width - block) / 2, sideImage.X);
 				var image = ops.Single (o => o.Bitmap == bitmap.NativeObject);
 				Assert.True (Inside (AndroidApp.ScreenRect (picture), image.AbsoluteRect));
 				Assert.Equal ((int)(picture.Opacity * 255), image.Paint.Alpha);
@@ -253,6 +259,23 @@ namespace AndroidBackendTests
 				app.Host.RunLooper ();
 				Assert.Null (app.Host.ShownDialog);
 				Assert.Equal (new[] { "custom 0", "custom 2", "ok" }, log);
+
+				// 6. A box left at its default buttons has OK, and shows its view again; a box's Close
+				// closes only its own dialog.
+				log.Clear ();
+				var note = new XMessageBox { Caption = "Note", DialogView = new XTextView ("Note") };
+				note.OkClicked += (s, e) => log.Add ("note ok");
+				note.Show ();
+				Assert.Equal (new[] { "OK" }, app.Host.DialogButtons);
+				app.Host.ClickDialogButton ("OK");
+				note.Show ();
+				Box (XMessageBoxButtons.Ok).Show ();
+				note.Close ();
+				app.Host.RunLooper ();
+				Assert.Equal ("Title", app.Host.DialogTitle);
+				app.Host.ClickDialogButton ("OK");
+				Assert.Null (app.Host.ShownDialog);
+				Assert.Equal (new[] { "note ok", "ok" }, log);
 
 				XPlatform.NotificationMessage ("Saved");
 				Assert.Equal ("Saved", app.Host.LastToast);

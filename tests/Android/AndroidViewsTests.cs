@@ -268,7 +268,9 @@ namespace AndroidBackendTests
 				list.SetProperty ("EmptyListMessage", "Nothing here");
 				return list;
 			})) {
+				XView deselected = null;
 				list.ItemSelected += (s, e) => selected = e.View;
+				list.ItemDeselected += (s, e) => deselected = e.View;
 				XView item = list.ChildViewAt (1);
 				app.Tap (item);
 				Assert.Same (item, selected);
@@ -280,6 +282,7 @@ namespace AndroidBackendTests
 					&& at.Contains ((int)o.AbsoluteRect.CenterX (), (int)o.AbsoluteRect.CenterY ()));
 
 				app.Tap (list.ChildViewAt (2));
+				Assert.Same (item, deselected);
 				Assert.Equal (list.NormalItemBackColor, item.BackColor);
 				Assert.DoesNotContain ("Nothing here", app.DrawnTexts ());
 				list.Clear ();
@@ -319,6 +322,23 @@ namespace AndroidBackendTests
 				app.Host.CommitText ("x");
 				Assert.Equal (3, num.Value);
 				Assert.Equal (Color.LightPink, valueEdit.BackColor);
+
+				// A range that leaves the value outside moves it inside, lowered or raised.
+				num.MaxValue = 2;
+				Assert.Equal (2, num.Value);
+				num.MaxValue = 5000;
+				num.MinValue = 1000;
+				Assert.Equal (1000, num.Value);
+
+				// Read-only shows thousand separators, which are no typing error.
+				var customEdit = (XTextEditView)Find (custom, "CustomValue");
+				custom.MaxValue = 5000;
+				custom.Value = 1234;
+				custom.ReadOnly = true;
+				Assert.Equal (1234.ToString ("N0"), AndroidApp.Control<EditText> (customEdit).Text);
+				Assert.NotEqual (Color.LightPink, customEdit.BackColor);
+				custom.ReadOnly = false;
+				custom.MaxValue = 1;
 
 				XView customMinus = Find (custom, "CustomMinus");
 				Assert.IsType<XCustomButton> (customMinus);

@@ -58,6 +58,14 @@ namespace AndroidBackendTests
 				Assert.Null (table.GetCellView (0, 0));
 				Assert.Null (a.Parent);
 				Assert.Same (table, b.Parent);
+
+				// Moving b onto the cell that holds c detaches c.
+				var c = new XTextView ("C");
+				table.SetCellView (0, 0, c);
+				table.SetCellView (0, 0, b);
+				Assert.Same (b, table.GetCellView (0, 0));
+				Assert.Null (table.GetCellView (1, 2));
+				Assert.Null (c.Parent);
 			}
 		}
 	}

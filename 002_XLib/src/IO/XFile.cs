@@ -85,10 +85,9 @@ namespace XLib.IO
         /// </summary>
         public static void WriteAllText(string path, string contents, bool append = false)
         {
-            // A bare file name gives an empty directory, and Directory.Exists on it returns false,
-            // so CreateDirectory gets an empty string and throws.
+            // A bare file name gives an empty directory: the current one, which is not created.
             var directory = Path.GetDirectoryName(path);
-            if (!Directory.Exists(directory))
+            if (!string.IsNullOrEmpty(directory) && !Directory.Exists(directory))
             {
                 Directory.CreateDirectory(directory);
             }

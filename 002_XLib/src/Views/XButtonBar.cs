@@ -39,8 +39,9 @@ namespace XLib.Views
 
         public override void Clear()
         {
-            // Only the column count is reset; the _buttons list is left as it is.
+            // The button list is emptied with the columns, so it stays in step with them.
             _buttonLayout.ColumnCount = 0;
+            _buttons.Clear();
         }
 
         public XView AddSmallButton(string text)

@@ -400,7 +400,7 @@ namespace XLib.Views
                     }
                     else
                     {
-                        int w = imgSize.Width + txtSize.Width;
+                        int w = imgSize.Width + hPad + txtSize.Width;
                         int l;
                         // The image and text block is left-aligned or centred; for example, a
                         // block 60 wide in a 100 wide area starts 20 in.

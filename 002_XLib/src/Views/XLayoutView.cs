@@ -30,15 +30,14 @@ namespace XLib.Views
                 }
                 else if (e.EventType == XViewUIEventType.DragMove)
                 {
-                    // startOffset is how far the position has moved since the drag began, so the
-                    // next line cancels that movement and the result depends only on the total
-                    // drag offset.
+                    // startOffset is how far the position has moved since the drag began, so
+                    // adding it back makes the result depend only on the total drag offset.
                     int startOffset = _dragStartScrollPos - this.VerticalScrollPosition;
                     // The drag offset is negated so dragging down scrolls up. For example, with an
                     // anchor of 100, a current position of 90 and a drag offset of 30, startOffset
-                    // is 10, offset is -40, and the new position is 60.
-                    int offset = -e.DragOffsetY - startOffset;
-                    this.VerticalScrollPosition = _dragStartScrollPos + offset;
+                    // is 10, offset is -20, and the new position is 70.
+                    int offset = -e.DragOffsetY + startOffset;
+                    this.VerticalScrollPosition = this.VerticalScrollPosition + offset;
 
                 }
 

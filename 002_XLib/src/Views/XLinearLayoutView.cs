@@ -207,8 +207,8 @@ namespace XLib.Views
 
                             childH = preferredSize.Height;
 
-                            if (childRect.Y + childH > availableContentBottom)
-                                childH = availableContentBottom - childRect.Y;
+                            if (childY + childH > availableContentBottom)
+                                childH = availableContentBottom - childY;
                         }
 
                         // update rect and do layout
@@ -220,10 +220,9 @@ namespace XLib.Views
                             // height - this is only valid if the parent's width is defined - unconstrained, we don't set anything
                             if (IsUnconstrained(width) == false)
                             {
-                                // Only middle and right alignments move the child inside a
-                                // full-width slot; any other alignment keeps it at the left.
-                                if ((ContentAlignment == XContentAlignment.MiddleCenter) ||
-                                    (ContentAlignment == XContentAlignment.MiddleRight))
+                                // Centre and right alignments move the child inside a
+                                // full-width slot; left alignments keep it at the left.
+                                if (!XUtils.IsLeft(ContentAlignment))
                                     childRect = XUtils.AlignContent(new Rectangle(childX, childY, width, childH), childRect, ContentAlignment);
                             }
                         }

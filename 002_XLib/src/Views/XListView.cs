@@ -91,7 +91,7 @@ namespace XLib.Views
 
         public event EventHandler<XViewUIEventArgs> ItemSelected;
 
-        private EventHandler<XViewUIEventArgs> ItemDeselected;
+        public event EventHandler<XViewUIEventArgs> ItemDeselected;
 
 
         private XView _selectedItem;

@@ -15,10 +15,8 @@ namespace XLib.Views
         {
             this.Text = "Alert!";
             this.Caption = XPlatform.AppLongName;
-            // Buttons is assigned twice; the second assignment leaves the default as None.
             this.Buttons = XMessageBoxButtons.Ok;
             this.CustomButtons = null;
-            this.Buttons = XMessageBoxButtons.None;
             // -1 means no custom button acts as accept or cancel, because a 0-based index never
             // equals -1.
             this.CustomAcceptButtonIndex = -1;

@@ -187,7 +187,8 @@ namespace XLib.Views
 					Value = value;
 				}
 			}
-			SetErrorState(!isValid);
+			// Read-only text carries thousand separators that do not parse, and is never typed.
+			SetErrorState(!isValid && !ReadOnly);
 		}
 
 		private void SetErrorState(bool errorState)
@@ -402,11 +403,16 @@ namespace XLib.Views
 		protected virtual void OnMinValueChanged()
 		{
 			UpdateValueMinimumContentWidth();
+			// OnValueChanged clamps a value that the new range leaves outside.
+			if ((Value < MinValue || Value > MaxValue) && MinValue <= MaxValue)
+				OnValueChanged();
 		}
 
 		protected virtual void OnMaxValueChanged()
 		{
 			UpdateValueMinimumContentWidth();
+			if ((Value < MinValue || Value > MaxValue) && MinValue <= MaxValue)
+				OnValueChanged();
 		}
 
 		protected virtual void OnValuePrefixChanged()

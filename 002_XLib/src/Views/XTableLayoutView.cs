@@ -175,14 +175,18 @@ namespace XLib.Views
 			}
 
 			// Moving a view that is already in the table keeps it as a child. Only its old cell is
-			// cleared, so the base remove/add is skipped. Any view already in the target cell
-			// stays a child after being overwritten.
+			// cleared, so the base add is skipped. Any view already in the target cell is removed
+			// as a child.
 			if (view != null && _table.Contains(view))
 			{
 				// The view is already a child of the table layout, but is being added
 				// in a different position. Just remove it from the old position and
 				// add it in the new one.
 				_table.Remove(view);
+				if (existingView != null)
+				{
+               base.Remove(existingView);
+				}
 			}
 			else
 			{
@@ -815,8 +819,8 @@ namespace XLib.Views
 			int xPos = availableContentArea.X;
 			int yPos = availableContentArea.Y;
 
-			int arrangedWidth = 0;
-			int arrangedHeight = 0;
+			int arrangedWidth = availableContentArea.X;
+			int arrangedHeight = availableContentArea.Y;
 
 			//  2. Set positions of all child cells in the table.
 			//

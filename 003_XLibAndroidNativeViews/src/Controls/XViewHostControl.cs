@@ -40,6 +40,8 @@ namespace XLibAndroid.Controls
 				if (_xView != null)
 				{
 					_xView.IsTopTopLevelView = true;
+					// A view hosted before, as by a message box shown again, leaves its old host.
+					(((View)_xView.NativeView).Parent as ViewGroup)?.RemoveView ((View)_xView.NativeView);
 					AddView ((View)_xView.NativeView);
 				}
 				RequestLayout ();
