@@ -368,8 +368,8 @@ namespace XLib
                 {
                     props += propertyName + PropertyNameSeparator;
                     types += "DateTime" + PropertyNameSeparator;
-                    // Stored as text with milliseconds and a UTC zone so FromIsoDateTime can read
-                    // it back.
+                    // Stored as text with its time and any milliseconds so FromIsoDateTime can
+                    // read it back.
                     state.SetString(objectPath + propertyName, XUtils.ToIsoDateTime((DateTime)value, includeTime: true, includeMillis: true));
                 }
                 else if (value is System.Drawing.Color)

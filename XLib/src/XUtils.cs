@@ -448,9 +448,9 @@ namespace XLib
             if (!XLog.AssertNotNull (asm, "asm")) {
                 return "";
             }
-            var copyright = asm.GetCustomAttribute<AssemblyCompanyAttribute> ();
-            if (copyright != null) {
-                return copyright.Company;
+            var company = asm.GetCustomAttribute<AssemblyCompanyAttribute> ();
+            if (company != null) {
+                return company.Company;
             }
             return "";
         }

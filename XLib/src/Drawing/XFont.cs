@@ -139,7 +139,7 @@ namespace XLib.Drawing
 				}
 			}
 			// return font size rounded down, 1dp
-			return ((int)(min * 10)) / 10.0f; ;
+			return ((int)(min * 10)) / 10.0f;
 		}
 	}
 

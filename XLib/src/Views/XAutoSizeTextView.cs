@@ -74,7 +74,7 @@ namespace XLib.Views
         protected override void OnTextChanged()
         {
             // The result is discarded; only the refit below sets the size.
-            XPlatform.MeasureText(Font, Text, 1610612733, true);
+            XPlatform.MeasureText(Font, Text, UnconstrainedSize.Width, true);
             RecalcFontSize(ContentRect);
         }
 
@@ -121,8 +121,8 @@ namespace XLib.Views
                 int w = contentRect.Width - DevicePadding.Horizontal;
                 int h = contentRect.Height - DevicePadding.Vertical;
                 _fontSize = XFont.FontSizeToFit(_text, w, h, Font, MinFontSize, MaxFontSize, OmitAscenderSpace, OmitDescenderSpace);
-                XFont fontSize = new XFont(Font, _fontSize);
-                _currentTextSize = XPlatform.MeasureText(fontSize, _text, 1610612733, true);
+                XFont fittedFont = new XFont(Font, _fontSize);
+                _currentTextSize = XPlatform.MeasureText(fittedFont, _text, UnconstrainedSize.Width, true);
                 // Shadow size is 1% of text height rounded up, so text 50 high gets a 1 pixel
                 // shadow and 150 high gets 2.
                 _textShadowSize = TextShadows ? (int)Math.Ceiling(0.01f * _currentTextSize.Height) : 0;

@@ -93,7 +93,7 @@ namespace XLib.Views
                 childLayoutRect.Width -= _scrollBarSizes.Width;
                 // With vertical scrolling the height is unbounded, so children can grow past the
                 // visible area.
-                childLayoutRect.Height = 1610612733;
+                childLayoutRect.Height = UnconstrainedSize.Height;
             }
 
             // Layout requests raised while the children are placed are held back until
@@ -123,7 +123,7 @@ namespace XLib.Views
                 // is measured and added, so the returned size always leaves room for the bar.
                 if (_scrollBarSizes.Width == 0)
                 {
-                    scrollSz = this.NativeLayoutView.GetScrollBarSizes(new Rectangle(0, 0, 1610612733, 1610612733));
+                    scrollSz = this.NativeLayoutView.GetScrollBarSizes(new Rectangle(0, 0, UnconstrainedSize.Width, UnconstrainedSize.Height));
                     sz.Width += scrollSz.Width;
                 }
                 else

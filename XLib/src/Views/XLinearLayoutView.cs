@@ -58,15 +58,12 @@ namespace XLib.Views
         {
             int width = availableContentRect.Width;
             int height = availableContentRect.Height;
-            // The flag is named "horizontal", but it is true for Vertical orientation, where
-            // children stack top to bottom. In that branch each child gets the full width and
-            // childY advances.
-            bool horizontal = this.Orientation == XOrientation.Vertical;
+            bool vertical = this.Orientation == XOrientation.Vertical;
 
             // A scrolling list has no height limit, so the height used for children is treated as
             // unbounded.
             if (VerticalScrolling)
-                height = 1610612733;
+                height = UnconstrainedSize.Height;
 
             int childX = availableContentRect.X;
             int childY = availableContentRect.Y;
@@ -92,11 +89,11 @@ namespace XLib.Views
                     {
                         Size childViewMaxSize;
 
-                        if (horizontal)
+                        if (vertical)
                         {
                             // use all the width we can, so special children, such as tables, 
                             // can decide how their children fit.
-                            int vertSize = 1610612733;
+                            int vertSize = UnconstrainedSize.Height;
                             // only constrain the height when the child wants to fill it
                             if ((IsUnconstrained(height) == false) && (childView.HeightFillParent))
                                 vertSize = Math.Max(0, availableContentBottom - childRect.Bottom);   // how much space left?
@@ -108,7 +105,7 @@ namespace XLib.Views
                             // Without wrapping, a child in a row is limited to the width left
                             // after the previous children. With wrapping it is measured against
                             // the full width and then moved to a new line if needed.
-                            int horzSize = IsUnconstrained(width) ? 1610612733 : Math.Max(0, availableContentRight - childRect.Right);  // how much space left?
+                            int horzSize = IsUnconstrained(width) ? UnconstrainedSize.Width : Math.Max(0, availableContentRight - childRect.Right);  // how much space left?
                             childViewMaxSize = new Size(this.WrapContents ? width : horzSize, height);
                         }
 
@@ -118,7 +115,7 @@ namespace XLib.Views
                         int childH = preferredSize.Height;
 
                         // unfilled attribute or just an empty view?
-                        if ((!horizontal) && (this.WrapContents == false))
+                        if ((!vertical) && (this.WrapContents == false))
                         {
                             // In a non-wrapping row with no space left, the child gets a zero size
                             // instead of its preferred size.
@@ -140,7 +137,7 @@ namespace XLib.Views
 
                         // does this child fill its primary axis?   If so, we need to make it at least fill the entire
                         // width - this causes a squeeze where other children.
-                        if (horizontal)
+                        if (vertical)
                         {
                             if (childView.WidthFillParent)
                             {
@@ -184,7 +181,7 @@ namespace XLib.Views
                         }
 
                         // wrap into next 'line'?
-                        if ((horizontal == false) && (this.WrapContents) && ((childX + childW) > availableContentRect.Right))
+                        if ((vertical == false) && (this.WrapContents) && ((childX + childW) > availableContentRect.Right))
                         {
                             childX = availableContentRect.X;
                             // The new line starts below the tallest child laid out so far, not
@@ -193,7 +190,7 @@ namespace XLib.Views
 
                             // the ChildW has already been set to the max width of this view, so get
                             // the size again with an unconstrained height
-                            childViewMaxSize = new Size(width, 1610612733);
+                            childViewMaxSize = new Size(width, UnconstrainedSize.Height);
                             preferredSize = childView.GetPreferredSize(childViewMaxSize);
 
                             if ((childView.WidthFillParent) && (IsUnconstrained(width) == false))
@@ -213,7 +210,7 @@ namespace XLib.Views
 
                         // update rect and do layout
                         childRect = new Rectangle(childX, childY, childW, childH);
-                        if (horizontal)
+                        if (vertical)
                         {
                             // vertical columns can lay out their children using their native alighments/gravities to do something
                             // meaningful with their children.  but we do not want the view itself going beyond its content
@@ -231,7 +228,7 @@ namespace XLib.Views
                         if (measureOnly == false)
                             childView.ViewRect = childRect;
 
-                        if (horizontal)
+                        if (vertical)
                             childY += childH;
                         else
                             childX += childW;
@@ -245,7 +242,7 @@ namespace XLib.Views
 			// A nested column reports its widest child instead of the furthest right edge when
 			// that is narrower, for example when fill-width children were stretched to the full
 			// width. The top-level view keeps the full width.
-			if ((horizontal) && (maxChildWidth > 0) && (maxChildWidth < maxWidth) && (Parent != null))
+			if ((vertical) && (maxChildWidth > 0) && (maxChildWidth < maxWidth) && (Parent != null))
                 maxWidth = maxChildWidth;
 
             return new Size(maxWidth, maxHeight);

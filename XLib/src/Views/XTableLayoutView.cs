@@ -458,9 +458,9 @@ namespace XLib.Views
 				return;
 			}
 
-			for (int row = 0; row < _userColumnWidths.Length; row++)
+			for (int col = 0; col < _userColumnWidths.Length; col++)
 			{
-				_userColumnWidths[row] = width;
+				_userColumnWidths[col] = width;
 			}
 
 			RequiresLayout();
@@ -952,7 +952,7 @@ namespace XLib.Views
 			}
 
 			int spaceRemaining = availableSize;
-			int lastWeightedSize = -1;
+			int lastWeightedIndex = -1;
 			for (int i = 0; i < sizes.Length; i++)
 			{
 				float sizeWeight = weights[i];
@@ -964,21 +964,21 @@ namespace XLib.Views
 					int promotedSize = (int)Math.Round(sizeWeight / totalWeights * availableSize);
 					sizes[i] = promotedSize;
 					spaceRemaining -= promotedSize;
-					lastWeightedSize = i;
+					lastWeightedIndex = i;
 				}
 			}
 
 			// If space remains, assign it to the end size.
-			if (spaceRemaining != 0 && lastWeightedSize != -1)
+			if (spaceRemaining != 0 && lastWeightedIndex != -1)
 			{
 				// Rounding leftovers go to the last weighted entry. For example, weights 1,1,1
 				// over 10 give 3,3,3, and the last becomes 4.
-				sizes[lastWeightedSize] += spaceRemaining;
-				if (!XLog.Assert(sizes[lastWeightedSize] >= 0))
+				sizes[lastWeightedIndex] += spaceRemaining;
+				if (!XLog.Assert(sizes[lastWeightedIndex] >= 0))
 				{
 					// Rounding up can overshoot and drive this entry negative, so it is clamped to
 					// zero.
-					sizes[lastWeightedSize] = 0;
+					sizes[lastWeightedIndex] = 0;
 				}
 			}
 		}

@@ -883,8 +883,8 @@ namespace XLib.Views
         /// </summary>
         protected XGraphicsPath PathRectangle(Rectangle rect, int borderSize)
         {
-            int AndroidOffset = XPlatform.IsWindows ? 1 : 0;
-            float t = (borderSize - AndroidOffset) / 2f, m = (borderSize + AndroidOffset) / 2f;
+            int windowsOffset = XPlatform.IsWindows ? 1 : 0;
+            float t = (borderSize - windowsOffset) / 2f, m = (borderSize + windowsOffset) / 2f;
             XGraphicsPath path = XPlatform.NewGraphicsPath();
             path.MoveTo(rect.Left + t, rect.Top + t);
             path.LineTo(rect.Right - m, rect.Top + t);
@@ -895,9 +895,9 @@ namespace XLib.Views
         }
         protected XGraphicsPath PathRoundedRectangle(Rectangle rect, int borderSize, int cornerRadius)
         {
-            int AndroidOffset = XPlatform.IsWindows ? 1 : 0;
-            float t = (borderSize - AndroidOffset) / 2f;
-            float m = (borderSize + AndroidOffset) / 2f;
+            int windowsOffset = XPlatform.IsWindows ? 1 : 0;
+            float t = (borderSize - windowsOffset) / 2f;
+            float m = (borderSize + windowsOffset) / 2f;
             // The radius is grown by the border size so the outer edge of the stroke keeps the
             // requested curve. The path starts and ends at the middle of the top edge, so the
             // figure is closed.
@@ -1082,13 +1082,13 @@ namespace XLib.Views
                 VelocityInit(mouseMoveLocation);
                 return;
             }
-            float curXVelocity = (float)((mouseMoveLocation.X - _lastMouseMoveLocation.X) / timeDiff) * 1000;
+            float curXVelocity = ((mouseMoveLocation.X - _lastMouseMoveLocation.X) / timeDiff) * 1000;
             for (var i = 9; i > 0; i--) {
                 VelocityXHistory[i] = VelocityXHistory[i - 1];
             }
             VelocityXHistory[0] = curXVelocity;
 
-            float curYVelocity = (float)((mouseMoveLocation.Y - _lastMouseMoveLocation.Y) / timeDiff) * 1000;
+            float curYVelocity = ((mouseMoveLocation.Y - _lastMouseMoveLocation.Y) / timeDiff) * 1000;
             for (var i = 9; i > 0; i--) {
                 VelocityYHistory[i] = VelocityYHistory[i - 1];
             }

@@ -33,14 +33,13 @@ namespace XLib.Dialogs.Parts
 			set
 			{
 				bool isUpdated = SetProperty("SelectedColor", value);
-				var color = value;
 				// A colour with equal R, G and B has no meaningful hue, so only its brightness is
 				// kept. The stored hue and saturation stay as they were.
 				ShowingGreyscale = value.R == value.G && value.R == value.B;
 				if (ShowingGreyscale)
-					XUtils.ToHSB (color, out _, out _, out _lumSelected);
+					XUtils.ToHSB (value, out _, out _, out _lumSelected);
 				else
-					XUtils.ToHSB (color, out _hueSelected, out _satSelected, out _lumSelected);
+					XUtils.ToHSB (value, out _hueSelected, out _satSelected, out _lumSelected);
 				UpdateHueSelectionBox ();
 				UpdateShadeColours ();
 				Invalidate ();
@@ -344,7 +343,7 @@ namespace XLib.Dialogs.Parts
 				return;
 			// In grey mode, row 3 holds grey steps, row 4 holds white in the first column and
 			// black in the last, and every other cell is transparent.
-			int bwRow = 3, greyRow = bwRow + 1;
+			int greyRow = 3, bwRow = greyRow + 1;
 			int n = _rcShades.Count;
 			int iSrc = 0;
 			float sat = 1.0f;
@@ -361,15 +360,15 @@ namespace XLib.Dialogs.Parts
 					float? variation = null;
 					if (ShowingGreyscale) {
 						rc.Greyscale = true;
-						if (row == bwRow) {
+						if (row == greyRow) {
 							rc.Color = XUtils.ColorFromHSB (0.0f, 0.0f, lum);
 							variation = Math.Abs (lum - _lumSelected);
 						}
-						else if (row == greyRow && col == 1) {
+						else if (row == bwRow && col == 1) {
 							rc.Color = Color.White;
 							variation = Math.Abs (1 - _lumSelected);
 						}
-						else if (row == greyRow && col == 7) {
+						else if (row == bwRow && col == 7) {
 							rc.Color = Color.Black;
 							variation = Math.Abs (0 - _lumSelected);
 						}
