@@ -45,8 +45,8 @@ namespace XLibAndroid.Native.Views
 			// The handler is never removed, so the XView keeps this native view alive.
 			_xView.PropertyChanged += (s, e) => OnXViewPropertyChanged(e.PropertyName);
 
-			// The native id is the XView ObjectId cast to int, so ids above int range would wrap.
-			Id = (int)xView.ObjectId;
+			// The native id is the XView ObjectId.
+			Id = xView.ObjectId;
 
 			// ViewGroups skip OnDraw by default; this is needed so that XView.OnDraw runs.
 			SetWillNotDraw (false);
@@ -123,11 +123,11 @@ namespace XLibAndroid.Native.Views
 			// An unconstrained axis is measured with mode 0 (UNSPECIFIED); a constrained one uses
 			// AT_MOST with the available size.
 			int widthMeasureSpec = XObject.IsUnconstrained (availableSize.Width) ?
-				MeasureSpec.MakeMeasureSpec (0, default(MeasureSpecMode)) :  // unconstrained...
+				MeasureSpec.MakeMeasureSpec (0, MeasureSpecMode.Unspecified) :  // unconstrained...
 				MeasureSpec.MakeMeasureSpec (availableSize.Width, MeasureSpecMode.AtMost);
 			
 			int heightMeasureSpec = XObject.IsUnconstrained (availableSize.Height) ?
-				MeasureSpec.MakeMeasureSpec (0, default(MeasureSpecMode)) : // unconstrained...
+				MeasureSpec.MakeMeasureSpec (0, MeasureSpecMode.Unspecified) : // unconstrained...
 				MeasureSpec.MakeMeasureSpec (availableSize.Height, MeasureSpecMode.AtMost);
 			
 			ContentControl.Measure (widthMeasureSpec, heightMeasureSpec);
@@ -486,8 +486,7 @@ namespace XLibAndroid.Native.Views
 
 		protected void HideSoftKeyboard (View view)
 		{
-			var varInputService = Context.GetSystemService (Context.InputMethodService);
-			var inputMethodManager = varInputService as InputMethodManager;
+			var inputMethodManager = Context.GetSystemService (Context.InputMethodService) as InputMethodManager;
 
 			// AssertNotNull appears to return true when the value is null, so the keyboard is
 			// hidden only when the service was found.

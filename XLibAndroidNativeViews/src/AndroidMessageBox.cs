@@ -406,9 +406,9 @@ namespace XLibAndroid.Native.Views
 			_dialog = builder.Create ();
 			if (string.IsNullOrEmpty (_xMessageBox.Caption))
 			{
-				// Window feature 1 hides the title area when there is no caption. It must be
-				// requested before the dialog is shown.
-				_dialog.RequestWindowFeature (1);
+				// The NoTitle window feature hides the title area when there is no caption. It must
+				// be requested before the dialog is shown.
+				_dialog.RequestWindowFeature ((int)WindowFeatures.NoTitle);
 			}
 			else
 			{
@@ -496,7 +496,7 @@ namespace XLibAndroid.Native.Views
 			_dialog = builder.Create ();
 			if (string.IsNullOrEmpty (_xMessageBox.Caption))
 			{
-				_dialog.RequestWindowFeature (1);
+				_dialog.RequestWindowFeature ((int)WindowFeatures.NoTitle);
 			}
 			else
 			{

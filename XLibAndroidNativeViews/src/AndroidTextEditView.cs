@@ -394,10 +394,10 @@ namespace XLibAndroid.Native.Views
 			else
 			{
 				XLog.Assert(_xTextEditView.InputType == XTextEditInputType.Text, "Unsupported Input Type: {0}", _xTextEditView.InputType);
-				var s_capitalizeSentences = _xTextEditView.CapitaliseSentences ? Android.Text.InputTypes.TextFlagCapSentences : (Android.Text.InputTypes)0;
+				var capitalizeSentences = _xTextEditView.CapitaliseSentences ? Android.Text.InputTypes.TextFlagCapSentences : (Android.Text.InputTypes)0;
 				if (_xTextEditView.SingleLine)
 				{
-					_editText.InputType = Android.Text.InputTypes.ClassText | s_capitalizeSentences | Android.Text.InputTypes.TextFlagNoSuggestions;
+					_editText.InputType = Android.Text.InputTypes.ClassText | capitalizeSentences | Android.Text.InputTypes.TextFlagNoSuggestions;
 					_editText.SetSingleLine(true);
 					_editText.SetLines(1);
 					_editText.SetMaxLines(Int32.MaxValue);
@@ -406,7 +406,7 @@ namespace XLibAndroid.Native.Views
 				}
 				else
 				{
-					_editText.InputType = Android.Text.InputTypes.ClassText | s_capitalizeSentences | Android.Text.InputTypes.TextFlagNoSuggestions | Android.Text.InputTypes.TextFlagMultiLine;
+					_editText.InputType = Android.Text.InputTypes.ClassText | capitalizeSentences | Android.Text.InputTypes.TextFlagNoSuggestions | Android.Text.InputTypes.TextFlagMultiLine;
 					_editText.SetSingleLine(false);
 					_editText.SetMaxLines(Int32.MaxValue);
 					_editText.SetHorizontallyScrolling(!_xTextEditView.WordWrap);
