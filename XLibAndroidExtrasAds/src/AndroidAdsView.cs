@@ -83,8 +83,7 @@ namespace XLibAndroid.Extras.Ads
                 _adView.AdSize = AdSize.SmartBanner;
                 _adView.AdListener = new MyAdListener(this);
 
-                string adUnitId = _xAdsView.AdUnitId;
-                _adView.AdUnitId = adUnitId;
+                _adView.AdUnitId = _xAdsView.AdUnitId;
 
                 AddView(_adView);
                 ContentControl = _adView;
